@@ -4,10 +4,8 @@ using Placing;
 using RoomCreation;
 using Saving;
 using UI.MainMenu;
-using UI.ModelController;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UIElements;
 
 namespace CameraSystems
 {

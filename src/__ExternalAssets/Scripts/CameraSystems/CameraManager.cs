@@ -1,7 +1,6 @@
 using DG.Tweening;
 using GeneralSystems;
 using UI.MainMenu;
-using UI.ModelController;
 using UnityEngine;
 
 namespace CameraSystems

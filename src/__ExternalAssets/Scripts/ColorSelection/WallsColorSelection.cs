@@ -8,7 +8,6 @@ using RoomCreation.Walls;
 using RoomCreation.Walls.Coloring;
 using RoomCustomization;
 using Saving;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

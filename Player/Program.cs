@@ -1,0 +1,72 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// Plays Unity's part: builds the scene, runs frames and feeds the player's commands from standard input.
+    /// </summary>
+    public static class Program
+    {
+        private const int FRAMES_BETWEEN_COMMANDS = 2;
+
+        public static void Main()
+        {
+            Scene.Build();
+            string line;
+            while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (!Run(line.Trim())) Console.WriteLine($"? {line}");
+                EngineHost.Step(FRAMES_BETWEEN_COMMANDS);
+            }
+            if (!EngineHost.QuitRequested) Application.Quit();
+        }
+
+        public static bool Run(string line)
+        {
+            var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return true;
+            var arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "click": return EngineHost.Click(arg);
+                case "hover": return EngineHost.Hover(arg);
+                case "type": return EngineHost.Type(arg, parts.Length > 2 ? parts[2] : "");
+                case "slide": return EngineHost.Slide(arg, Number(parts[2]));
+                case "key": EngineHost.PressKey(Key(arg)); return true;
+                case "hold": EngineHost.HoldKey(Key(arg)); return true;
+                case "release": EngineHost.ReleaseKey(Key(arg)); return true;
+                case "mouse": EngineHost.SetMouse(Number(arg), Number(parts[2])); return true;
+                case "mousebutton": EngineHost.PressMouseButton((int)Number(arg)); return true;
+                case "scroll": EngineHost.Scroll(Number(arg)); return true;
+                case "file": EngineHost.QueueFile(line.Substring(5)); return true;
+                case "wait": EngineHost.Wait(Number(arg)); return true;
+                case "look": Look(); return true;
+                case "quit": Application.Quit(); return true;
+                default: return false;
+            }
+        }
+
+        private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+        private static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
+
+        private static void Look()
+        {
+            foreach (var obj in EngineHost.AllObjects().Where(o => o.activeInHierarchy))
+            {
+                var t = obj.transform;
+                var text = obj.GetComponent<TextMeshProUGUI>();
+                var input = obj.GetComponent<TMP_InputField>();
+                var extra = text != null ? $" text \"{text.text}\" colour {text.color}"
+                    : input != null ? $" input \"{input.text}\""
+                    : "";
+                Console.WriteLine($"{obj.name} pos {t.position} scale {t.localScale} rot {t.eulerAngles}{extra}");
+            }
+        }
+    }
+}
