@@ -100,6 +100,7 @@ namespace Steam.Workshop
                 return;
             }
                 
+            instance = this;
             SteamWorkshop.singleton.SaveToWorkshop(pathFileName, MaterialConverter.instance.ConvertToBinary(_textureScale, 0), workshopTitle.text, workshopDescription.text, tags.ToArray(), _imagePath);
             uploadToWorkshop.interactable = false;
         }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Steam.Workshop
 {
-    public class WallpaperSoGenerator : MonoBehaviour
+    public partial class WallpaperSoGenerator : MonoBehaviour
     {
         public static WallpaperSoGenerator instance;
 

@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -15,8 +19,15 @@ namespace Game.Tests
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+        private static readonly Dictionary<FieldInfo, object> InitialStatics = typeof(Placing.PlacingObjects).Assembly.GetTypes()
+            .Where(type => !type.ContainsGenericParameters)
+            .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(field => !field.IsLiteral)
+            .ToDictionary(field => field, field => field.GetValue(null));
+
         public TestGame(bool build = true)
         {
+            ResetStatics();
             Directory.CreateDirectory(Path.Combine(Folder, "home", "Desktop"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
             Environment.SetEnvironmentVariable("STEAM_WORKSHOP_DIR", Path.Combine(Folder, "workshop"));
@@ -24,6 +35,18 @@ namespace Game.Tests
             EngineHost.DataPath = Path.Combine(Folder, "data");
             EngineHost.PersistentDataPath = Path.Combine(Folder, "persistent");
             if (build) Scene.Build();
+        }
+
+        /// <summary>
+        /// The game keeps static state that only a new process would reset: put it back as it was at start.
+        /// </summary>
+        private static void ResetStatics()
+        {
+            foreach (var (field, value) in InitialStatics)
+            {
+                if (!field.IsInitOnly) field.SetValue(null, value);
+                else if (value is ICollection { Count: 0 }) field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
+            }
         }
 
         public void Step(int frames = 1) => EngineHost.Step(frames);
@@ -42,6 +65,7 @@ namespace Game.Tests
         {
             Application.Quit();
             Scene.Teardown();
+            ResetStatics();
             Scene.Build();
         }
 

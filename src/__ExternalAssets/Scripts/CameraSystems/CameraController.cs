@@ -106,7 +106,7 @@ namespace CameraSystems
             bound.min = _minPoint;
             bound.max = _maxPoint;
         
-            float regionSize = Math.Max(bound.size.x, bound.size.y) * .5f;
+            float regionSize = Math.Max(bound.size.x, bound.size.z) * .5f;
             regionSize = Mathf.Max(CAMERA_MIN_SIZE, regionSize);
 
             _xCenter = (minPoint.x + maxPoint.x) / 2f;

@@ -1,0 +1,11 @@
+namespace Audio
+{
+    public enum AudioClipType
+    {
+        Placing,
+        Removing,
+        Click,
+        Screenshot,
+        BlueprintError
+    }
+}

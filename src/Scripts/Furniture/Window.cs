@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Furniture
+{
+    public class Window : MonoBehaviour
+    {
+    }
+}

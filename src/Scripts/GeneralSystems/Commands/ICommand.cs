@@ -1,0 +1,8 @@
+namespace GeneralSystems.Commands
+{
+    public interface ICommand
+    {
+        void Execute();
+        void Undo();
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+namespace GeneralSystems
+{
+    public class GameManager : MonoBehaviour
+    {
+        public static GameState CurrentState { get; private set; }
+        public static event Action<GameState> OnGameStateChanged;
+
+        private void Awake()
+        {
+            CurrentState = GameState.MainMenu;
+        }
+
+        public static void UpdateGameState(GameState state)
+        {
+            CurrentState = state;
+            OnGameStateChanged?.Invoke(state);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GeneralSystems
+{
+    public enum GameState
+    {
+        MainMenu,
+        Placing,
+        Screenshotting,
+        BluePrint
+    }
+}

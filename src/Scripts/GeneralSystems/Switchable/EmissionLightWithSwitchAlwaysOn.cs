@@ -1,0 +1,35 @@
+using Furniture;
+using UnityEngine;
+
+namespace GeneralSystems.Switchable
+{
+    public class EmissionLightWithSwitchAlwaysOn : MonoBehaviour, ISwitchable
+    {
+        private static readonly int EmissionColor = Shader.PropertyToID("_EmissionColor");
+        private const float EMISSION_INTENSITY = 3f;
+
+        [SerializeField] private int emissionMaterialIndex;
+
+        private GameObject _light;
+
+        public bool IsOn { get; private set; }
+
+        private void Awake()
+        {
+            _light = transform.GetChild(0).gameObject;
+        }
+
+        private void Start()
+        {
+            if (!GetComponent<FurniturePiece>().isLoaded && !IsOn) SwitchActiveState();
+        }
+
+        public void SwitchActiveState()
+        {
+            IsOn = !IsOn;
+            _light.SetActive(IsOn);
+            var material = GetComponent<FurniturePiece>().materials[emissionMaterialIndex];
+            material.SetColor(EmissionColor, IsOn ? material.color * EMISSION_INTENSITY : Color.black);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GeneralSystems.Switchable
+{
+    public interface ISwitchable
+    {
+        bool IsOn { get; }
+        void SwitchActiveState();
+    }
+}

@@ -1,0 +1,13 @@
+using BluePrint;
+using UnityEngine;
+
+namespace Localization
+{
+    public class BlueprintLocalization : MonoBehaviour
+    {
+        public string GetLocalizedText(BlueprintMessage message)
+        {
+            return LanguageManager.GetText(message);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Localization
+{
+    public enum InformationalMessagesFields
+    {
+        EmptyString,
+        PostTweetSuccess,
+        PostTweetFailed
+    }
+}

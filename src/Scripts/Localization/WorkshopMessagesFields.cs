@@ -1,0 +1,12 @@
+namespace Localization
+{
+    public enum WorkshopMessagesFields
+    {
+        WorkshopTitle,
+        UploadImage,
+        Less1Mb,
+        ItemExists,
+        UploadSuccess,
+        UploadFailed
+    }
+}

@@ -1,0 +1,40 @@
+using System.Linq;
+using GeneralSystems;
+using UI;
+using UnityEngine;
+
+namespace Steam.Workshop
+{
+    public class FurnitureSoGenerator : MonoBehaviour
+    {
+        public static FurnitureSoGenerator instance;
+
+        private const string WORKSHOP_TAB = "workshop";
+        private const string CARPET_TAG = "Carpet/Mouse pad";
+
+        private void Awake()
+        {
+            instance = this;
+        }
+
+        public void GenerateSo(GameObject model, string fileName, string[] tags)
+        {
+            var isCarpet = tags.Contains(CARPET_TAG);
+            var icon = WorkshopUtilities.GetImageFromFolder(Application.dataPath + "/Furniture/Workshop/" + fileName);
+
+            var data = ScriptableObject.CreateInstance<FurnitureData>();
+            data.name = fileName;
+            data.type = fileName;
+            data.tab = WORKSHOP_TAB;
+            data.defaultPrefab = model;
+            data.placeableSurfaces = isCarpet ? LayerMask.GetMask("Floor") : LayerMask.GetMask("Floor", "AditionalSurface");
+            data.collideSurfaces = LayerMask.GetMask(isCarpet ? "Carpets" : "Furniture", "Walls");
+            data.icon = Sprite.Create(icon, new Rect(0.0f, 0.0f, icon.width, icon.height), Vector2.zero);
+
+            Storage.AddWorkshopFurniture(data);
+            FurnitureHolder.instance.AddItem(data);
+
+            SteamWorkshop.singleton.fetchedContent = true;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using Localization;
+using UnityEngine;
+
+namespace Steam.Workshop
+{
+    [RequireComponent(typeof(LocalizedText))]
+    public class UploadMessageText : MonoBehaviour
+    {
+        [SerializeField] private bool notification;
+
+        private void Awake()
+        {
+            if (notification)
+                UploadMessagesManager.OnNewNotificationMessageSet += Show;
+            else
+                UploadMessagesManager.OnNewErrorMessageSet += Show;
+        }
+
+        private void Show(WorkshopMessagesFields message) => GetComponent<LocalizedText>().Show(message);
+
+        private void OnDestroy()
+        {
+            UploadMessagesManager.OnNewNotificationMessageSet -= Show;
+            UploadMessagesManager.OnNewErrorMessageSet -= Show;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BluePrint
+{
+    public enum BlueprintMessage
+    {
+        DiagonalWall,
+        CrossingWalls,
+        RoomTooSmall,
+        RoomNotClosed
+    }
+}

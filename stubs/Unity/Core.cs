@@ -1,0 +1,337 @@
+// Stand-in for the Unity engine's object model: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject, coroutine types, attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public partial class Object
+    {
+        [NonSerialized] internal bool _destroyed;
+        private string _name = "";
+
+        public string name
+        {
+            get => this is Component c ? c.gameObject?.name : _name;
+            set { if (this is Component c) c.gameObject.name = value; else _name = value; }
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = a is null || a._destroyed, bn = b is null || b._destroyed;
+            return an || bn ? an && bn : ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !(o is null) && !o._destroyed;
+        public override bool Equals(object other) => other is Object o ? this == o : other is null && _destroyed;
+        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
+        public override string ToString() => $"{name} ({GetType().FullName})";
+
+        public static void Destroy(Object obj) { if (obj) EngineHost.QueueDestroy(obj); }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, position, rotation);
+
+        private static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
+        {
+            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            var source = original as GameObject ?? ((Component)original).gameObject;
+            var go = CloneTree(source, map);
+            foreach (var pair in map.ToArray()) if (pair.Value is Component c) CopyFields(pair.Key, c, map);
+            go.name = source.name + "(Clone)";
+            var t = go.transform;
+            t.Attach(parent);
+            if (position.HasValue) t.SetPositionAndRotation(position.Value, rotation);
+            foreach (var pair in map)
+            {
+                if (pair.Value is GameObject g) EngineHost.Objects.Add(g);
+                else if (pair.Value is MonoBehaviour mb) EngineHost.Behaviours.Add(mb);
+            }
+            foreach (var pair in map.ToArray()) if (pair.Value is Component c) c.OnCloned((Component)pair.Key);
+            if (go.activeInHierarchy) go.Propagate(true);
+            return map[original];
+        }
+
+        private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
+        {
+            var go = new GameObject(source);
+            map[source] = go;
+            foreach (var c in source._components)
+            {
+                var copy = (Component)New(c.GetType());
+                copy._go = go;
+                go._components.Add(copy);
+                map[c] = copy;
+                if (copy is Transform t) go._transform = t;
+            }
+            foreach (var child in source.transform._children) CloneTree(child.gameObject, map).transform.Attach(go.transform);
+            return go;
+        }
+
+        private static Object New(Type type) =>
+            (Object)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true)
+                : RuntimeHelpers.GetUninitializedObject(type));
+
+        private static readonly Assembly Stubs = typeof(Object).Assembly;
+
+        private static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth = 0)
+        {
+            for (var type = source.GetType(); type != null && type != typeof(object); type = type.BaseType)
+            {
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    if (type.Assembly != Stubs && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && Serialized(f.FieldType))) continue;
+                    f.SetValue(target, CloneValue(f.GetValue(source), map, depth));
+                }
+            }
+        }
+
+        private static bool Serialized(Type t) =>
+            !typeof(Delegate).IsAssignableFrom(t) && (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || (t.IsArray && Serialized(t.GetElementType()))
+                || (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0]) : t.IsClass && t.IsDefined(typeof(SerializableAttribute), false)));
+
+        private static object CloneValue(object value, Dictionary<Object, Object> map, int depth)
+        {
+            switch (value)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out var mapped) ? mapped : o;
+                case string _: return value;
+                case Delegate d:
+                    return Delegate.Combine(d.GetInvocationList().Select(x => x.Target is Object target && map.TryGetValue(target, out var to)
+                        ? Delegate.CreateDelegate(x.GetType(), to, x.Method) : x).ToArray());
+                case Array a when depth < 10:
+                    var array = (Array)a.Clone();
+                    if (!a.GetType().GetElementType().IsPrimitive)
+                        for (var i = 0; i < a.Length; i++) array.SetValue(CloneValue(a.GetValue(i), map, depth + 1), i);
+                    return array;
+                case IList list when depth < 10 && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var copy = (IList)Activator.CreateInstance(value.GetType());
+                    foreach (var item in list) copy.Add(CloneValue(item, map, depth + 1));
+                    return copy;
+            }
+            var type = value.GetType();
+            if (depth >= 10 || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false) || type.IsGenericType || type.Assembly == typeof(object).Assembly) return value;
+            var clone = RuntimeHelpers.GetUninitializedObject(type);
+            CopyFields(value, clone, map, depth + 1);
+            return clone;
+        }
+    }
+
+    public partial class GameObject : Object
+    {
+        [NonSerialized] internal readonly List<Component> _components = new List<Component>();
+        [NonSerialized] internal Transform _transform;
+        private bool _active = true;
+        public int layer { get; set; }
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            _transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+            _transform._go = this;
+            _components.Add(_transform);
+            EngineHost.EnsureContext();
+            EngineHost.Objects.Add(this);
+            foreach (var type in components) AddComponent(type);
+        }
+
+        internal GameObject(GameObject source)
+        {
+            name = source.name;
+            _active = source._active;
+            layer = source.layer;
+        }
+
+        public Transform transform => _transform;
+        public GameObject gameObject => this;
+        public bool activeSelf => _active;
+        public bool activeInHierarchy => _active && !_destroyed && (_transform._parent is null || _transform._parent.gameObject.activeInHierarchy);
+
+        public static GameObject Find(string name) => EngineHost.Find(name);
+
+        public void SetActive(bool value)
+        {
+            if (_active == value || _destroyed) return;
+            var was = activeInHierarchy;
+            _active = value;
+            if (activeInHierarchy != was) Propagate(!was);
+        }
+
+        internal void Propagate(bool active)
+        {
+            if (activeInHierarchy != active) return;
+            foreach (var c in _components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || mb._destroyed) continue;
+                if (active) mb.Activate();
+                else { mb.Disable(); EngineHost.StopCoroutines(mb); }
+            }
+            foreach (var child in _transform._children.ToArray()) if (child.gameObject._active) child.gameObject.Propagate(active);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type == typeof(RectTransform) && !(_transform is RectTransform)) _transform.ReplaceWith(new RectTransform());
+                return _transform;
+            }
+            EngineHost.EnsureContext();
+            var c = (Component)Activator.CreateInstance(type, true);
+            c._go = this;
+            _components.Add(c);
+            if (c is MonoBehaviour mb)
+            {
+                EngineHost.Behaviours.Add(mb);
+                if (activeInHierarchy) mb.Activate();
+            }
+            return c;
+        }
+
+        public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
+        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            Collect(this, found, includeInactive);
+            return found.ToArray();
+        }
+
+        private static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            found.AddRange(go._components.OfType<T>());
+            foreach (var child in go._transform._children) Collect(child.gameObject, found, includeInactive);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            for (var t = _transform; t != null; t = t._parent)
+                if ((includeInactive || t.gameObject.activeInHierarchy) && t.gameObject.TryGetComponent(out T c)) return c;
+            return default;
+        }
+    }
+
+    public partial class Component : Object
+    {
+        [NonSerialized] internal GameObject _go;
+        public GameObject gameObject => _go;
+        public Transform transform => _go?._transform;
+        internal virtual void OnCloned(Component source) { }
+        public Component GetComponent(Type type) => _go.GetComponent(type);
+        public T GetComponent<T>() => _go.GetComponent<T>();
+        public bool TryGetComponent<T>(out T component) => _go.TryGetComponent(out component);
+        public T[] GetComponents<T>() => _go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
+    }
+
+    public class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (!(this is MonoBehaviour mb) || !mb._awoken || !gameObject.activeInHierarchy) return;
+                if (value) mb.Activate();
+                else mb.Disable();
+            }
+        }
+
+        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal bool _awoken, _started, _enableSent;
+
+        internal bool Runs => _awoken && !_destroyed && enabled && gameObject.activeInHierarchy;
+
+        internal void Activate()
+        {
+            if (!_awoken) { _awoken = true; EngineHost.Send(this, "Awake"); }
+            if (!enabled || _enableSent || _destroyed || !gameObject.activeInHierarchy) return;
+            _enableSent = true;
+            EngineHost.Send(this, "OnEnable");
+        }
+
+        internal void Disable()
+        {
+            if (!_enableSent) return;
+            _enableSent = false;
+            EngineHost.Send(this, "OnDisable");
+        }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (gameObject.activeInHierarchy) return EngineHost.StartCoroutine(this, routine);
+            Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+            return null;
+        }
+
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
+        public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float Seconds;
+        public WaitForSeconds(float seconds) => Seconds = seconds;
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour Owner;
+        internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+        internal object Wait;
+        internal double ResumeAt;
+        internal int Frame;
+        internal bool Done;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public readonly Type m_Type0;
+        public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
+    }
+}

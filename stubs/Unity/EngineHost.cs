@@ -1,0 +1,277 @@
+// Stand-in for Unity's player loop: fixed-step frames, script messages, coroutines, the main-thread SynchronizationContext, deferred Destroy and host-fed input.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        public const float FrameTime = 1f / 60f;
+        internal static readonly List<GameObject> Objects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
+        private static readonly List<Object> PendingDestroy = new List<Object>();
+        private static readonly Dictionary<(Type, string), MethodInfo> Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly List<(KeyCode key, int kind)> KeyQueue = new List<(KeyCode, int)>();
+        private static readonly HashSet<KeyCode> Taps = new HashSet<KeyCode>();
+        private static Vector2 _scroll, _delta;
+        private static LoopContext _context = new LoopContext();
+        private static string _dataPath, _persistentDataPath;
+
+        public static event Action Tick;
+        public static event Action Resetting;
+        public static bool QuitRequested { get; internal set; }
+
+        public static string DataPath
+        {
+            get => Directory.CreateDirectory(_dataPath ?? Path.Combine(AppContext.BaseDirectory, "Data")).FullName;
+            set => _dataPath = value;
+        }
+
+        public static string PersistentDataPath
+        {
+            get => Directory.CreateDirectory(_persistentDataPath ?? Path.Combine(AppContext.BaseDirectory, "PersistentData")).FullName;
+            set => _persistentDataPath = value;
+        }
+
+        public static void Step(int frames = 1)
+        {
+            for (var i = 0; i < frames; i++)
+            {
+                EnsureContext();
+                Time.frameCount++;
+                Time._time += FrameTime;
+                UpdateInput();
+                foreach (var mb in Behaviours.ToArray()) if (mb.Runs && !mb._started) { mb._started = true; Send(mb, "Start"); }
+                foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "Update");
+                Raise(Tick);
+                foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "LateUpdate");
+                RunCoroutines(false);
+                _context.Run();
+                RunCoroutines(true);
+                for (var n = 0; n < PendingDestroy.Count; n++) DestroyNow(PendingDestroy[n]);
+                PendingDestroy.Clear();
+                Thread.Sleep(1);
+            }
+        }
+
+        public static void Wait(float seconds)
+        {
+            var end = Time._time + seconds - FrameTime / 2;
+            while (Time._time < end) Step();
+        }
+
+        public static void Reset()
+        {
+            EnsureContext();
+            foreach (var go in Objects.ToArray()) if (go.transform._parent is null) DestroyNow(go);
+            foreach (var go in Objects.ToArray()) DestroyNow(go);
+            Objects.Clear();
+            Behaviours.Clear();
+            Coroutines.Clear();
+            PendingDestroy.Clear();
+            KeyQueue.Clear();
+            foreach (var keys in new[] { Taps, Input.Held, Input.Down, Input.Up }) keys.Clear();
+            Input.Scroll = Input.Delta = _scroll = _delta = Vector2.zero;
+            Input.mousePosition = Vector3.zero;
+            Time._time = 0;
+            Time.frameCount = 0;
+            Screen.Reset();
+            QualitySettings.vSyncCount = 1;
+            PlayerPrefs.Unload();
+            _context = new LoopContext();
+            SynchronizationContext.SetSynchronizationContext(_context);
+            Raise(Resetting);
+            QuitRequested = false;
+        }
+
+        public static IEnumerable<GameObject> AllObjects() => Objects.Where(o => o).ToArray();
+        public static GameObject Find(string name) => Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+
+        public static void PressKey(KeyCode key) => KeyQueue.Add((key, 0));
+        public static void HoldKey(KeyCode key) => KeyQueue.Add((key, 1));
+        public static void ReleaseKey(KeyCode key) => KeyQueue.Add((key, 2));
+        public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
+        public static void HoldMouseButton(int button) => HoldKey(KeyCode.Mouse0 + button);
+        public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
+        public static void SetMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0);
+        public static void Scroll(float dy) => _scroll.y += dy;
+        public static void SetMouseDelta(float dx, float dy) => _delta = new Vector2(dx, dy);
+
+        private static void UpdateInput()
+        {
+            Input.Down.Clear();
+            Input.Up.Clear();
+            foreach (var key in Taps) if (Input.Held.Remove(key)) Input.Up.Add(key);
+            Taps.Clear();
+            foreach (var (key, kind) in KeyQueue)
+            {
+                if (kind == 2) { if (Input.Held.Remove(key)) Input.Up.Add(key); continue; }
+                if (Input.Held.Add(key)) Input.Down.Add(key);
+                if (kind == 0) Taps.Add(key);
+                else Taps.Remove(key);
+            }
+            KeyQueue.Clear();
+            Input.Scroll = _scroll;
+            Input.Delta = _delta;
+            _scroll = _delta = Vector2.zero;
+        }
+
+        internal static void EnsureContext()
+        {
+            if (SynchronizationContext.Current != _context) SynchronizationContext.SetSynchronizationContext(_context);
+        }
+
+        private static void Raise(Action handlers)
+        {
+            if (handlers == null) return;
+            foreach (Action h in handlers.GetInvocationList())
+            {
+                try { h(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        internal static void Send(object target, string message)
+        {
+            var key = (target.GetType(), message);
+            if (!Messages.TryGetValue(key, out var method))
+            {
+                for (var t = key.Item1; method == null && t != null; t = t.BaseType)
+                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+                Messages[key] = method;
+            }
+            if (method == null) return;
+            EnsureContext();
+            try
+            {
+                if (method.Invoke(target, null) is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+            }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            var co = new Coroutine { Owner = owner };
+            co.Stack.Push(routine);
+            Coroutines.Add(co);
+            Advance(co);
+            return co;
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            foreach (var co in Coroutines) if (co.Owner == owner) co.Done = true;
+        }
+
+        private static void Advance(Coroutine co)
+        {
+            while (!co.Done)
+            {
+                var top = co.Stack.Peek();
+                try
+                {
+                    if (!top.MoveNext()) { co.Stack.Pop(); co.Done = co.Stack.Count == 0; continue; }
+                }
+                catch (Exception e) { Debug.LogException(e); co.Done = true; return; }
+                if (top.Current is IEnumerator nested) { co.Stack.Push(nested); continue; }
+                co.Wait = top.Current;
+                co.Frame = Time.frameCount;
+                if (co.Wait is WaitForSeconds w) co.ResumeAt = Time._time + w.Seconds;
+                return;
+            }
+        }
+
+        private static void RunCoroutines(bool endOfFrame)
+        {
+            foreach (var co in Coroutines.ToArray())
+            {
+                if (!co.Owner || !co.Owner.gameObject.activeInHierarchy) co.Done = true;
+                if (co.Done) continue;
+                var ready = endOfFrame
+                    ? co.Wait is WaitForEndOfFrame
+                    : co.Wait switch
+                    {
+                        WaitForEndOfFrame _ => false,
+                        WaitForSeconds _ => co.Frame < Time.frameCount && Time._time >= co.ResumeAt - 1e-6,
+                        Coroutine inner => inner.Done,
+                        _ => co.Frame < Time.frameCount
+                    };
+                if (ready) Advance(co);
+            }
+            Coroutines.RemoveAll(c => c.Done);
+        }
+
+        internal static void QueueDestroy(Object o)
+        {
+            if (!PendingDestroy.Contains(o)) PendingDestroy.Add(o);
+        }
+
+        internal static void DestroyNow(Object o)
+        {
+            if (o is null || o._destroyed) return;
+            switch (o)
+            {
+                case GameObject go:
+                    go.transform.Attach(null);
+                    DestroyTree(go);
+                    break;
+                case Transform _:
+                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                    break;
+                case Component c:
+                    if (c is MonoBehaviour mb) Retire(mb);
+                    c.gameObject._components.Remove(c);
+                    c._destroyed = true;
+                    break;
+                default:
+                    o._destroyed = true;
+                    break;
+            }
+        }
+
+        private static void DestroyTree(GameObject go)
+        {
+            foreach (var c in go._components.ToArray())
+            {
+                if (c is MonoBehaviour mb) Retire(mb);
+                c._destroyed = true;
+            }
+            foreach (var child in go.transform._children.ToArray()) DestroyTree(child.gameObject);
+            go._destroyed = true;
+            Objects.Remove(go);
+        }
+
+        private static void Retire(MonoBehaviour mb)
+        {
+            mb.Disable();
+            if (mb._awoken) Send(mb, "OnDestroy");
+            StopCoroutines(mb);
+            Behaviours.Remove(mb);
+        }
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => _queue.Enqueue((d, state));
+            public override void Send(SendOrPostCallback d, object state) => d(state);
+            public override SynchronizationContext CreateCopy() => this;
+
+            public void Run()
+            {
+                for (var n = _queue.Count; n > 0 && _queue.TryDequeue(out var work); n--)
+                {
+                    try { work.Item1(work.Item2); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+        }
+    }
+}

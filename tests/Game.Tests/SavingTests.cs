@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Linq;
+using GeneralSystems.Commands;
+using Localization;
+using Placing;
+using Player;
+using Saving;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SavingTests
+    {
+        private static void ClickWorld(TestGame game, Vector3 point)
+        {
+            var cam = Scene.GameCamera.transform;
+            var size = Scene.GameCamera.orthographicSize;
+            var offset = point - cam.position;
+            EngineHost.SetMouse((Vector3.Dot(offset, cam.right) / (size * Screen.width / Screen.height) + 1) / 2 * Screen.width,
+                (Vector3.Dot(offset, cam.up) / size + 1) / 2 * Screen.height);
+            game.Step(2);
+            EngineHost.PressMouseButton(0);
+            game.Wait(0.5f);
+        }
+
+        private static void Place(TestGame game, string tab, string type, Vector3 point, float scroll = 0)
+        {
+            if (!game.Find(type + "Item")) game.Click(tab + "TabButton");
+            game.Click(type + "Item");
+            game.Step(2);
+            if (scroll != 0) EngineHost.Scroll(scroll);
+            ClickWorld(game, point);
+        }
+
+        private static void OpenRooms(TestGame game)
+        {
+            game.Click("openMenuButton");
+            game.Wait(0.5f);
+            game.Click("openRoomSelectionButton");
+        }
+
+        private static void SwitchRoom(TestGame game, int slot)
+        {
+            game.Click($"roomSlot{slot}Button");
+            game.Wait(0.5f);
+            game.Click("playButton");
+            game.Wait(0.5f);
+        }
+
+        private static Color WallColor(int wall) => Scene.Room.Walls[wall].GetComponent<Renderer>().materials[1].color;
+
+        private static string Pieces() => string.Join(";", PlacingObjects.instance.SpawnedFurniture
+            .Select(o => $"{o.GetComponent<Furniture.FurniturePiece>().type} {o.transform.position} {o.transform.eulerAngles} {o.transform.localScale}"));
+
+        [Fact]
+        public void RoomsKeepTheirFurnitureWallsViewAndSettingsAcrossSwitches()
+        {
+            using var game = new TestGame();
+            game.Click("playButton");
+            game.Wait(0.5f);
+            game.Click("shopButton");
+            Place(game, "furniture", "chair", new Vector3(1, 0, 1), 1);
+            Place(game, "furniture", "table", new Vector3(-1.5f, 0, -0.5f));
+            ClickWorld(game, new Vector3(0, 2, 1.9f));
+            EngineHost.Slide("redColorSlider", 0.2f);
+            game.Step(2);
+            game.Click("windowViewsTabButton");
+            game.Click("windowView2");
+            var room1 = Pieces();
+            Assert.Equal(2, PlacingObjects.instance.SpawnedFurniture.Count);
+            Assert.Contains("(0.00, 45.00, 0.00)", room1);
+
+            OpenRooms(game);
+            game.Click("openSettingsButton");
+            game.Click("nextLanguageButton");
+            game.Click("openRoomSelectionButton");
+            SwitchRoom(game, 2);
+            Assert.Equal(2, SaveManager.CurrentSaveSlot);
+            Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
+            Assert.Equal(Color.white, WallColor(2));
+            Assert.Equal(0, WindowViewCommand.CurrentView);
+            Place(game, "furniture", "chair", Vector3.zero);
+            var room2 = Pieces();
+
+            OpenRooms(game);
+            game.Click("openSettingsButton");
+            game.Click("previousLanguageButton");
+            game.Click("openRoomSelectionButton");
+            SwitchRoom(game, 1);
+            Assert.Equal(room1, Pieces());
+            Assert.Equal(0.2f, WallColor(2).r);
+            Assert.Equal(2, WindowViewCommand.CurrentView);
+            Assert.Equal(Language.German, LanguageManager.CurrentLanguage);
+            Assert.Equal("Deutsch", game.Find("languageText").GetComponent<TextMeshProUGUI>().text);
+
+            OpenRooms(game);
+            SwitchRoom(game, 2);
+            Assert.Equal(room2, Pieces());
+            Assert.Equal(Language.English, LanguageManager.CurrentLanguage);
+        }
+
+        [Fact]
+        public void SlotNeverSavedLoadsTheStartingRoom()
+        {
+            using var game = new TestGame();
+            game.Click("playButton");
+            game.Wait(0.5f);
+            game.Click("shopButton");
+            Place(game, "furniture", "chair", Vector3.zero);
+            game.Click("bluePrintButton");
+            EngineHost.HoldMouseButton(0);
+            game.Step();
+            game.Click("bpPoint_2_2");
+            foreach (var point in new[] { "8_2", "8_8", "2_8", "2_2" })
+            {
+                Assert.True(EngineHost.Hover("bpPoint_" + point));
+                game.Step();
+            }
+            EngineHost.ReleaseMouseButton(0);
+            game.Step();
+            game.Click("blueprintBuildButton");
+            game.Wait(0.5f);
+            var drawn = Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint;
+            Assert.NotEqual(new Vector2(6, 4), drawn);
+
+            OpenRooms(game);
+            SwitchRoom(game, 3);
+            Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
+            Assert.Equal(new Vector2(6, 4), Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint);
+            Assert.True(SaveManager.GameLoaded);
+
+            OpenRooms(game);
+            SwitchRoom(game, 1);
+            Assert.Equal(drawn, Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint);
+            Assert.Single(PlacingObjects.instance.SpawnedFurniture);
+        }
+
+        [Fact]
+        public void SlotNameDateAndThumbnailSurviveARestart()
+        {
+            using var game = new TestGame();
+            game.Click("playButton");
+            game.Wait(0.5f);
+            game.Click("openMenuButton");
+            game.Wait(0.5f);
+            EngineHost.Type("roomSlot1Name", "Living room");
+            game.Restart();
+            game.Step(2);
+
+            Assert.Equal("Living room", game.Find("roomSlot1Name").GetComponent<TMP_InputField>().text);
+            Assert.Equal(DateTime.Now.Date.ToShortDateString(), game.Find("roomSlot1Date").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Screen.width, game.Find("roomSlot1Image").GetComponent<Image>().sprite.texture.width);
+            Assert.Empty(Directory.GetFiles(Path.Combine(game.Folder, "home", "Desktop")));
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using Furniture;
+using GeneralSystems;
+using Placing;
+using Player;
+using RoomCustomization;
+using Steamworks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WorkshopTests : IDisposable
+    {
+        private readonly string _directory = Directory.GetCurrentDirectory();
+
+        public void Dispose() => Directory.SetCurrentDirectory(_directory);
+
+        private static TestGame Start(bool build = true)
+        {
+            var game = new TestGame(false);
+            Directory.SetCurrentDirectory(game.Folder);
+            if (build) Scene.Build();
+            return game;
+        }
+
+        private static string Png(TestGame game, string name, int padding = 0)
+        {
+            var path = Path.Combine(game.Folder, name);
+            File.WriteAllBytes(path, new Texture2D(2, 2).EncodeToPNG().Concat(new byte[padding]).ToArray());
+            return path;
+        }
+
+        private static string Text(TestGame game, string name) => game.Find(name).GetComponent<TextMeshProUGUI>().text;
+
+        [Fact]
+        public void TabsSwitchTheUploadViews()
+        {
+            using var game = Start();
+            game.Click("openWorkshopButton");
+            game.Click("floorTabButton");
+            Assert.True(game.Find("floorUploadView").activeSelf);
+            Assert.Null(game.Find("wallpaperUploadView"));
+            game.Click("wallpaperTabButton");
+            Assert.Null(game.Find("floorUploadView"));
+            Assert.Equal(Color.gray, game.Find("floorTabButtonText").GetComponent<TextMeshProUGUI>().color);
+        }
+
+        [Fact]
+        public void UploadRefusesNoTitleNoImageAndBigImage()
+        {
+            using var game = Start();
+            game.Click("wallpaperTabButton");
+            game.Click("wallpaperUploadButton");
+            Assert.Equal("Enter a title", Text(game, "uploadErrorText"));
+            EngineHost.Type("wallpaperTitleInput", "Stripes");
+            game.Click("wallpaperImageButton");
+            game.Click("wallpaperUploadButton");
+            Assert.Equal("Upload an image", Text(game, "uploadErrorText"));
+            EngineHost.QueueFile(Png(game, "big.png", 1048576));
+            game.Click("wallpaperImageButton");
+            game.Click("wallpaperUploadButton");
+            Assert.Equal("The image must be less than 1 MB", Text(game, "uploadErrorText"));
+            Assert.False(Directory.Exists(Path.Combine(game.Folder, "workshop")));
+        }
+
+        [Fact]
+        public void UploadMakesAWorkshopItem()
+        {
+            using var game = Start();
+            game.Click("wallpaperTabButton");
+            EngineHost.QueueFile(Png(game, "tiles.png"));
+            game.Click("wallpaperImageButton");
+            EngineHost.Slide("wallpaperXSlider", 2);
+            EngineHost.Slide("wallpaperYSlider", 3);
+            EngineHost.Type("wallpaperTitleInput", "Tiles");
+            game.Click("wallpaperUploadButton");
+            Assert.False(game.Find("wallpaperUploadButton").GetComponent<Button>().interactable);
+            game.Step(3);
+            Assert.True(game.Find("wallpaperUploadButton").GetComponent<Button>().interactable);
+            Assert.Equal("Item uploaded to the Workshop", Text(game, "uploadNotificationText"));
+            var item = Directory.GetDirectories(Path.Combine(game.Folder, "workshop")).Single(folder => File.Exists(Path.Combine(folder, "item.json")));
+            Assert.Contains("\"Wallpaper\"", File.ReadAllText(Path.Combine(item, "item.json")));
+            var data = Directory.GetFiles(Path.Combine(item, "content"), "*.bin").Single();
+            Assert.Equal(new Vector2(2, 3), Steam.Workshop.MaterialConverter.instance.BytesToVector2(File.ReadAllBytes(data)));
+            Assert.True(SteamRemoteStorage.FileExists(Path.GetFileName(data)));
+        }
+
+        private static void WriteItem(TestGame game, int id, string tags, params (string name, string text)[] files)
+        {
+            var content = Directory.CreateDirectory(Path.Combine(game.Folder, "workshop", id.ToString(), "content")).FullName;
+            File.WriteAllText(Path.Combine(content, "..", "item.json"), "{\"title\":\"t\",\"tags\":[\"" + tags.Replace(",", "\",\"") + "\"]}");
+            File.Copy(Png(game, id + ".png"), Path.Combine(content, "icon.png"));
+            foreach (var (name, text) in files) File.WriteAllText(Path.Combine(content, name), text);
+        }
+
+        [Fact]
+        public void SubscribedItemsJoinTheShopAndUnsubscribedOnesAreRemoved()
+        {
+            using var game = Start(false);
+            var tiling = "\0\0\0@\0\0@@"; // the floats 2 and 3
+            WriteItem(game, 1, "Wallpaper", ("paper.bin", tiling));
+            WriteItem(game, 2, "Floor", ("parquet.bin", tiling));
+            WriteItem(game, 3, "furniture,Carpet/Mouse pad", ("rug.bin", ""), ("rug.mtl", "newmtl EMISSION\nKd 1 0.5 0\n"),
+                ("rug.obj", "mtllib rug.mtl\nv 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf -1 -2 -3\n"));
+            WriteItem(game, 4, "furniture", ("broken.bin", ""), ("broken.obj", "v 0 0 0\n"));
+            Scene.Build();
+            game.Step(10);
+
+            Assert.Equal("Loading workshop items... 4/4", Text(game, "loadingWorkshopText"));
+            Assert.Equal(new Vector4(2, 3, 0, 0), Storage.GetWallMaterial("paper").material.GetVector(Shader.PropertyToID("_Tiling")));
+            var rug = Storage.GetObjectDefaultPrefab("rug");
+            Assert.Equal(LayerMask.NameToLayer("Carpets"), rug.layer);
+            Assert.Equal(LayerMask.GetMask("Floor"), (int)Storage.GetObjectPlaceableSurfaces("rug"));
+            var materials = rug.GetComponent<Renderer>().sharedMaterials;
+            Assert.Equal(new Color(1, 0.5f, 0), materials[0].color);
+            Assert.Equal(0.5f, materials[1].color.a);
+
+            game.Click("playButton");
+            game.Wait(0.5f);
+            game.Click("workshopTabButton");
+            game.Click("workshopWallItem1");
+            Assert.True(WallsPainting.PaintingWallsActive);
+            game.Click("workshopFloorItem1");
+            Assert.True(FloorPainting.PaintingFloorsActive);
+            Assert.Null(game.Find("brokenItem"));
+            game.Click("rugItem");
+            var cam = Scene.GameCamera;
+            var offset = -cam.transform.position;
+            EngineHost.SetMouse((Vector3.Dot(offset, cam.transform.right) / (cam.orthographicSize * Screen.width / Screen.height) + 1) / 2 * Screen.width,
+                (Vector3.Dot(offset, cam.transform.up) / cam.orthographicSize + 1) / 2 * Screen.height);
+            game.Step(2);
+            EngineHost.PressMouseButton(0);
+            game.Wait(0.3f);
+            Assert.False(PlacingObjects.isHoveringObject);
+            Assert.Equal("rug", Scene.RoomRoot.GetChild(Scene.RoomRoot.childCount - 1).GetComponent<FurniturePiece>().type);
+
+            Directory.Delete(Path.Combine(game.Folder, "workshop", "1"), true);
+            game.Restart();
+            game.Step(10);
+            Assert.False(Directory.Exists(Path.Combine(Application.dataPath, "Wallpapers", "Workshop", "paper")));
+            Assert.False(File.Exists("WorkshopWallpapers/paper.bin"));
+            Assert.True(File.Exists("WorkshopFloors/parquet.bin"));
+        }
+    }
+}
