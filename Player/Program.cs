@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -16,10 +17,13 @@ namespace Player
 
         public static void Main()
         {
+            var startFolder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
             Scene.Build();
             string line;
             while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
             {
+                if (line.StartsWith("file ")) line = "file " + Path.GetFullPath(line.Substring(5).Trim(), startFolder);
                 if (!Run(line.Trim())) Console.WriteLine($"? {line}");
                 EngineHost.Step(FRAMES_BETWEEN_COMMANDS);
             }

@@ -22,9 +22,6 @@ namespace Player
         public static GameObject WorkshopWallsView;
         public static GameObject WorkshopFloorsView;
         public static GameObject WorkshopFurnitureView;
-        public static GameObject ItemsGroups;
-
-        private static readonly string[] FurnitureTabs = { "furniture", "decorations", "wallItems", "pets" };
 
         static partial void BuildFurniture()
         {
@@ -58,24 +55,22 @@ namespace Player
 
             var leftMenu = Panel("leftMenu");
             var shopButtons = Panel("shopButtons", leftMenu);
-            ItemsGroups = Panel("itemsGroups").gameObject;
-            ItemsGroups.transform.localScale = Vector3.zero;
+            var groups = Panel("itemsGroups");
+            groups.localScale = Vector3.zero;
             var tabs = new List<Button>();
             var views = new List<GameObject>();
-            var furnitureViews = new List<GameObject>();
             foreach (var name in new[] { "furniture", "decorations", "wallItems", "pets", "walls", "floors", "windowViews", "workshop" })
             {
                 var tab = Button(name + "TabButton", shopButtons);
                 tab.transform.localPosition = new Vector3(-280, -80 * (tabs.Count / 3), 0);
                 tabs.Add(tab);
-                var scroll = Panel(name + "Scroll", ItemsGroups.transform);
+                var scroll = Panel(name + "Scroll", groups);
                 var view = Panel(name + "View", scroll).gameObject;
                 scroll.gameObject.SetActive(false);
                 view.SetActive(false);
                 views.Add(view);
-                if (Array.IndexOf(FurnitureTabs, name) >= 0) furnitureViews.Add(view);
             }
-            ItemsGroups.SetActive(false);
+            groups.gameObject.SetActive(false);
             WallsView = views[4];
             FloorsView = views[5];
             WindowViewsView = views[6];
@@ -90,7 +85,7 @@ namespace Player
             Set(menu, "buttonsParent", shopButtons);
 
             var selection = Add<ItemsSelection>("itemsSelection");
-            Set(Set(Set(selection, "buttons", tabs), "views", views), "groupsParent", ItemsGroups);
+            Set(Set(Set(selection, "buttons", tabs), "views", views), "groupsParent", groups.gameObject);
             Set(Set(selection, "normalButtonColor", Color.white), "activeButtonColor", new Color(0.6f, 0.8f, 1f, 1f));
             Set(Set(selection, "darkNormalButtonColor", new Color(0.3f, 0.3f, 0.35f, 1f)), "darkActiveButtonColor", new Color(0.2f, 0.4f, 0.6f, 1f));
 
@@ -98,8 +93,7 @@ namespace Player
             prefabs.SetActive(false);
             var item = Button("menuItemFurniture", prefabs.transform);
             var itemScript = item.gameObject.AddComponent<MenuItemFurniture>();
-            Set(Set(itemScript, "rectTransform", item.transform), "itemButton", item);
-            Set(itemScript, "icon", Image("furnitureIcon", item.transform));
+            Set(Set(Set(itemScript, "rectTransform", item.transform), "itemButton", item), "icon", Image("furnitureIcon", item.transform));
             foreach (var name in new[] { "newIcon", "updatedIcon", "lockIcon" })
             {
                 var mark = Image(name, item.transform).gameObject;
@@ -108,9 +102,9 @@ namespace Player
             }
 
             var holder = Add<FurnitureHolder>("furnitureHolder");
-            var holderViews = new List<GameObject>(furnitureViews) { WorkshopFurnitureView };
-            var holderTabs = new List<string>(FurnitureTabs) { "workshop" };
-            Set(Set(Set(holder, "tabs", holderTabs), "views", holderViews), "menuItemFurniture", item.gameObject);
+            Set(holder, "tabs", new List<string> { "furniture", "decorations", "wallItems", "pets", "workshop" });
+            Set(holder, "views", new List<GameObject> { views[0], views[1], views[2], views[3], WorkshopFurnitureView });
+            Set(holder, "menuItemFurniture", item.gameObject);
         }
     }
 }

@@ -17,7 +17,6 @@ namespace Player
         public static RectTransform RoomSelectionPanel;
         public static RectTransform WorkshopPanel;
         public static RectTransform CreditsPanel;
-        public static TipsManager Tips;
 
         private static readonly Color LightColor = new Color(0.95f, 0.95f, 0.95f, 1);
         private static readonly Color DarkColor = new Color(0.15f, 0.15f, 0.2f, 1);
@@ -85,17 +84,17 @@ namespace Player
             icon.sprite = Placeholder("sunIcon");
             Set(Set(swap, "defaultSprite", icon.sprite), "darkSprite", Placeholder("moonIcon"));
 
-            Tips = Obj("tips").AddComponent<TipsManager>();
+            var tipsManager = Obj("tips").AddComponent<TipsManager>();
             var tips = new System.Collections.Generic.List<GameObject>();
             foreach (var name in new[] { "cameraTip", "placingTip", "paintTip", "interactionTip" })
             {
                 var tip = Image(name, Ui).gameObject;
                 Text(name + "Text", tip.transform, name);
                 tip.SetActive(name == "cameraTip");
-                Set(Tips, name, tip);
+                Set(tipsManager, name, tip);
                 tips.Add(tip);
             }
-            Set(Tips, "allTips", tips);
+            Set(tipsManager, "allTips", tips);
 
             var promo = Image("promoWindow", Ui).gameObject;
             var promoUi = promo.AddComponent<ArcaneBlastPromoUI>();

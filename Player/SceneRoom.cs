@@ -70,6 +70,7 @@ namespace Player
             Room.gameObject.AddComponent<WallsCollidersCreation>();
             Box("outsideGround", RoomRoot, "NoFurniture", new Vector3(0, -0.2f, 0), new Vector3(100, 0.1f, 100));
 
+            BlueprintCamera.gameObject.SetActive(false);
             var cameras = Add<CameraManager>("cameraManager");
             Set(cameras, "blueprintCamera", BlueprintCamera.gameObject);
             Set(cameras, "gameCamera", GameCamera.gameObject);

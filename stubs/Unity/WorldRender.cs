@@ -233,6 +233,9 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
     }
 
+    // Lights nothing; only its enabled state is kept.
+    public class Light : Behaviour { }
+
     // No animation plays.
     public class Animator : Behaviour
     {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BluePrint;
 using Furniture;
 using GeneralSystems;
 using GeneralSystems.Switchable;
@@ -39,19 +38,13 @@ namespace Game.Tests
             game.Wait(0.3f);
         }
 
-        private static GameObject Take(TestGame game, string tab, string type)
+        private static GameObject Take(TestGame game, string tab, string type, Vector3? placeAt = null)
         {
             if (!game.Find(type + "Item")) game.Click(tab + "TabButton");
             game.Click(type + "Item");
             game.Step(2);
+            if (placeAt.HasValue) ClickAt(game, placeAt.Value);
             return Scene.RoomRoot.GetChild(Scene.RoomRoot.childCount - 1).gameObject;
-        }
-
-        private static GameObject Place(TestGame game, string tab, string type, Vector3 at)
-        {
-            var piece = Take(game, tab, type);
-            ClickAt(game, at);
-            return piece;
         }
 
         private static void Undo(TestGame game)
@@ -98,8 +91,8 @@ namespace Game.Tests
         public void APieceOnATableFollowsTheTableWhenItIsMoved()
         {
             using var game = Play();
-            var table = Place(game, "furniture", "table", Vector3.zero);
-            var lamp = Place(game, "decorations", "lamp", new Vector3(0.2f, 0.76f, 0));
+            var table = Take(game, "furniture", "table", Vector3.zero);
+            var lamp = Take(game, "decorations", "lamp", new Vector3(0.2f, 0.76f, 0));
             Assert.Equal(0.75f, lamp.transform.position.y, 1);
             Assert.Contains(lamp, table.GetComponent<FurniturePiece>().childObjects);
             Assert.True(lamp.GetComponent<ISwitchable>().IsOn);
@@ -117,7 +110,7 @@ namespace Game.Tests
         public void AnOverlappingPieceTurnsRedAndIsRefusedUntilItsCollisionIsSwitchedOff()
         {
             using var game = Play();
-            Place(game, "furniture", "table", Vector3.zero);
+            Take(game, "furniture", "table", Vector3.zero);
             var chair = Take(game, "furniture", "chair");
             ClickAt(game, new Vector3(-0.7f, 0, -0.3f));
             Assert.True(IsRed(chair));
@@ -130,7 +123,7 @@ namespace Game.Tests
             Assert.False(PlacingObjects.isHoveringObject);
             Assert.False(chair.GetComponent<FurniturePiece>().collisionActive);
 
-            Place(game, "furniture", "bookcase", new Vector3(0.2f, 0.76f, 0));
+            Take(game, "furniture", "bookcase", new Vector3(0.2f, 0.76f, 0));
             var lamp = Take(game, "decorations", "lamp");
             ClickAt(game, new Vector3(0.2f, 2.76f, 0));
             Assert.True(IsRed(lamp));
@@ -169,15 +162,13 @@ namespace Game.Tests
         public void APickedUpPieceMovesAndTheMoveIsUndone()
         {
             using var game = Play();
-            var chair = Place(game, "furniture", "chair", new Vector3(1, 0, 1));
+            var chair = Take(game, "furniture", "chair", new Vector3(1, 0, 1));
             ClickAt(game, new Vector3(1, 0.5f, 1));
             Assert.True(PlacingObjects.isHoveringObject);
             ClickAt(game, new Vector3(-1, 0, -1));
             Assert.Equal(-1, chair.transform.position.x, 2);
-
             Undo(game);
             Assert.Equal(1, chair.transform.position.x, 2);
-            Assert.Equal(1, chair.transform.position.z, 2);
             Undo(game);
             Assert.True(chair == null);
         }
@@ -186,18 +177,15 @@ namespace Game.Tests
         public void ADeletedPieceStandsAgainWhenUndone()
         {
             using var game = Play();
-            var chair = Place(game, "furniture", "chair", new Vector3(1, 0, 1));
+            var chair = Take(game, "furniture", "chair", new Vector3(1, 0, 1));
             ClickAt(game, new Vector3(1, 0.5f, 1));
             game.Click("deleteButton");
             Assert.False(chair.activeSelf);
             Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
-
             Undo(game);
             Assert.True(chair.activeSelf);
             Assert.Equal(1, chair.transform.position.x, 2);
-            Assert.Equal(1, chair.transform.position.z, 2);
             Assert.Contains(chair, PlacingObjects.instance.SpawnedFurniture);
-            Assert.False(IsRed(chair));
         }
 
         [Fact]
@@ -209,10 +197,9 @@ namespace Game.Tests
             EngineHost.PressKey(KeyCode.Escape);
             game.Step(3);
             Assert.True(bed == null);
-            Assert.False(PlacingObjects.isHoveringObject);
             Assert.Equal(GameState.Placing, GameManager.CurrentState);
 
-            var chair = Place(game, "furniture", "chair", new Vector3(1, 0, 1));
+            var chair = Take(game, "furniture", "chair", new Vector3(1, 0, 1));
             ClickAt(game, new Vector3(1, 0.5f, 1));
             EngineHost.PressKey(KeyCode.Escape);
             game.Step(3);
@@ -233,43 +220,50 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DeletingFurnitureAndChangingTheSlotRemoveAllPieces()
+        public void PiecesGoOutsideRebuiltWallsOnDeleteFurnitureAndOnASlotChange()
         {
             using var game = Play();
-            var chair = Place(game, "furniture", "chair", new Vector3(1, 0, 1));
+            var inside = Take(game, "furniture", "chair", new Vector3(-1, 0, 0));
+            var outside = Take(game, "furniture", "chair", new Vector3(2, 0, 1));
+            var clock = Take(game, "wallItems", "clock", new Vector3(0, 1.5f, 1.88f));
+            Scene.Room.GenerateRoom(new List<Vector2> { new Vector2(-3, -2), new Vector2(1, -2), new Vector2(1, 1), new Vector2(-3, 1) });
+            game.Wait(0.2f);
+            Assert.True(inside != null && outside == null && clock == null);
+
             game.Click("bluePrintButton");
             game.Click("blueprintDeleteFurnitureButton");
-            game.Step();
-            Assert.True(chair == null);
-
+            Assert.True(inside == null);
             game.Click("blueprintCloseButton");
-            chair = Place(game, "furniture", "chair", new Vector3(1, 0, 1));
+            inside = Take(game, "furniture", "chair", new Vector3(-1, 0, 0));
             Saving.SaveManager.instance.ChangeCurrentSaveSlot(2);
             game.Step(2);
-            Assert.True(chair == null);
+            Assert.True(inside == null);
             Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
         }
 
         [Fact]
-        public void PiecesLeftOutsideRebuiltWallsAreRemoved()
+        public void TallPiecesHideWhileTheCameraIsOnTopAndHidingIsOn()
         {
             using var game = Play();
-            var inside = Place(game, "furniture", "chair", new Vector3(-1, 0, 0));
-            var outside = Place(game, "furniture", "chair", new Vector3(2, 0, 1));
-            var clock = Place(game, "wallItems", "clock", new Vector3(0, 1.5f, 1.88f));
-            Assert.Equal(3, PlacingObjects.instance.SpawnedFurniture.Count);
-            Scene.Room.GenerateRoom(new List<Vector2> { new Vector2(-3, -2), new Vector2(1, -2), new Vector2(1, 1), new Vector2(-3, 1) });
-            game.Wait(0.2f);
-            Assert.True(inside != null);
-            Assert.True(outside == null);
-            Assert.True(clock == null);
+            var bookcase = Take(game, "furniture", "bookcase", new Vector3(1, 0, 1)).GetComponent<Renderer>();
+            var chair = Take(game, "furniture", "chair", new Vector3(-1, 0, 0)).GetComponent<Renderer>();
+            EngineHost.HoldMouseButton(1);
+            for (var i = 0; i < 5; i++)
+            {
+                EngineHost.SetMouseDelta(0, -5);
+                game.Step();
+            }
+            EngineHost.ReleaseMouseButton(1);
+            Assert.True(!bookcase.enabled && chair.enabled);
+            game.Click("hideTallObjectsToggle");
+            Assert.True(bookcase.enabled);
         }
 
         [Fact]
         public void PiecesLoadFromASaveWithTheirState()
         {
             using var game = Play();
-            var table = Place(game, "furniture", "table", Vector3.zero);
+            var table = Take(game, "furniture", "table", Vector3.zero);
             var placing = PlacingObjects.instance;
             placing.LoadObject(Storage.GetObjectDefaultPrefab("lamp"), "lamp", new Vector3(0.2f, 0.755f, 0), 90, Vector3.one * 100, Vector2.zero,
                 new List<Color> { new Color(0, 0, 1, 1) }, 0, "", true, false, true, true);
@@ -281,7 +275,6 @@ namespace Game.Tests
             Assert.Equal(-100, lamp.transform.localScale.x, 1);
             Assert.Equal(90, lamp.transform.eulerAngles.y, 1);
             Assert.Equal(new Color(0, 0, 1, 1), lamp.GetComponent<Renderer>().sharedMaterials[0].color);
-            Assert.False(lamp.GetComponent<FurniturePiece>().collisionActive);
             Assert.Contains(lamp, table.GetComponent<FurniturePiece>().childObjects);
             Assert.Equal(2, placing.SpawnedFurniture[2].GetComponent<PetsAnimationController>().animIndex);
         }

@@ -10,8 +10,26 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MenuTests
+    public class MenuTests : System.IDisposable
     {
+        private string _events = "";
+
+        private void Closed() => _events += "closed ";
+
+        private void BeforeOpened() => _events += "before ";
+
+        private void HideTall(bool isOn) => _events += "hide " + isOn;
+
+        public void Dispose()
+        {
+            MainMenuUI.OnMenuClosed -= Closed;
+            MainMenuUI.OnBeforeMenuOpened -= BeforeOpened;
+            Options.OnHideTallObjectsPressed -= HideTall;
+            LanguageManager.CurrentLanguage = Language.English;
+            TipsManager.TipsAllowed = true;
+            Options.hideTallObjects = true;
+        }
+
         private static float Scale(TestGame game, string name) => game.Find(name).transform.localScale.x;
 
         private static void ClickAt(TestGame game, Vector3 world)
@@ -29,38 +47,28 @@ namespace Game.Tests
         public void PlayClosesMenuAndMenuButtonOrEscapeReopensIt()
         {
             using var game = new TestGame();
-            var events = "";
-            System.Action closed = () => events += "closed ", before = () => events += "before ";
-            MainMenuUI.OnMenuClosed += closed;
-            MainMenuUI.OnBeforeMenuOpened += before;
-            try
-            {
-                EngineHost.PressKey(KeyCode.Escape);
-                game.Step(3);
-                game.Click("playButton");
-                Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
-                game.Wait(0.3f);
-                Assert.Equal(GameState.Placing, GameManager.CurrentState);
-                Assert.False(MainMenuUI.menuOpened);
+            MainMenuUI.OnMenuClosed += Closed;
+            MainMenuUI.OnBeforeMenuOpened += BeforeOpened;
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step(3);
+            game.Click("playButton");
+            Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
+            game.Wait(0.3f);
+            Assert.Equal(GameState.Placing, GameManager.CurrentState);
+            Assert.False(MainMenuUI.menuOpened);
 
-                game.Click("openMenuButton");
-                game.Wait(0.5f);
-                Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
-                Assert.Equal(0, game.Find("menuPanel").transform.position.x);
+            game.Click("openMenuButton");
+            game.Wait(0.5f);
+            Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
+            Assert.Equal(0, game.Find("menuPanel").transform.position.x);
 
-                game.Click("playButton");
-                game.Wait(0.3f);
-                EngineHost.PressKey(KeyCode.Escape);
-                game.Step(3);
-                Assert.Equal("closed before closed before ", events);
-                Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
-                Assert.True(MainMenuUI.menuOpened);
-            }
-            finally
-            {
-                MainMenuUI.OnMenuClosed -= closed;
-                MainMenuUI.OnBeforeMenuOpened -= before;
-            }
+            game.Click("playButton");
+            game.Wait(0.3f);
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step(3);
+            Assert.Equal("closed before closed before ", _events);
+            Assert.Equal(GameState.MainMenu, GameManager.CurrentState);
+            Assert.True(MainMenuUI.menuOpened);
         }
 
         [Fact]
@@ -112,52 +120,33 @@ namespace Game.Tests
         public void TogglesTakeEffectAndShowTheLoadedValues()
         {
             using var game = new TestGame();
-            var hidden = true;
-            System.Action<bool> onHide = isOn => hidden = isOn;
-            Options.OnHideTallObjectsPressed += onHide;
-            try
-            {
-                game.Step(3);
-                for (var i = 0; i < 8; i++) game.Click("nextLanguageButton");
-                foreach (var toggle in new[] { "fullScreenToggle", "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" }) game.Click(toggle);
-                Assert.False(Screen.fullScreen);
-                Assert.Equal(0, QualitySettings.vSyncCount);
-                Assert.False(TipsManager.TipsAllowed);
-                Assert.False(hidden);
+            Options.OnHideTallObjectsPressed += HideTall;
+            game.Step(3);
+            for (var i = 0; i < 8; i++) game.Click("nextLanguageButton");
+            foreach (var toggle in new[] { "fullScreenToggle", "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" }) game.Click(toggle);
+            Assert.False(Screen.fullScreen);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.False(TipsManager.TipsAllowed);
+            Assert.Equal("hide False", _events);
 
-                game.Restart();
-                game.Step(3);
-                Assert.Equal("Polski", game.Find("languageText").GetComponent<TextMeshProUGUI>().text);
-                foreach (var toggle in new[] { "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" })
-                    Assert.False(game.Find(toggle).GetComponent<Toggle>().isOn);
-            }
-            finally
-            {
-                Options.OnHideTallObjectsPressed -= onHide;
-                LanguageManager.CurrentLanguage = Language.English;
-                TipsManager.TipsAllowed = true;
-                Options.hideTallObjects = true;
-            }
+            game.Restart();
+            game.Step(3);
+            Assert.Equal("Polski", game.Find("languageText").GetComponent<TextMeshProUGUI>().text);
+            foreach (var toggle in new[] { "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" })
+                Assert.False(game.Find(toggle).GetComponent<Toggle>().isOn);
         }
 
         [Fact]
         public void MessagesShowInTheCurrentLanguageAndFollowItsChanges()
         {
             using var game = new TestGame();
-            try
-            {
-                game.Click("openWorkshopButton");
-                game.Click("wallpaperTabButton");
-                game.Click("wallpaperUploadButton");
-                var text = game.Find("uploadErrorText").GetComponent<TextMeshProUGUI>();
-                Assert.Equal("Enter a title", text.text);
-                game.Click("nextLanguageButton");
-                Assert.Equal("Gib einen Titel ein", text.text);
-            }
-            finally
-            {
-                LanguageManager.CurrentLanguage = Language.English;
-            }
+            game.Click("openWorkshopButton");
+            game.Click("wallpaperTabButton");
+            game.Click("wallpaperUploadButton");
+            var text = game.Find("uploadErrorText").GetComponent<TextMeshProUGUI>();
+            Assert.Equal("Enter a title", text.text);
+            game.Click("nextLanguageButton");
+            Assert.Equal("Gib einen Titel ein", text.text);
         }
 
         [Fact]
@@ -176,8 +165,8 @@ namespace Game.Tests
             game.Wait(0.3f);
             foreach (var button in new[] { "shopButton", "shopButton", "shopButton", "furnitureTabButton" })
             {
-                game.Click(button);
-                game.Wait(0.3f);
+            game.Click(button);
+            game.Wait(0.3f);
             }
             Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), game.Find("furnitureTabButton").GetComponent<Image>().color);
             Assert.Equal(new Color(0.3f, 0.3f, 0.35f, 1f), game.Find("floorsTabButton").GetComponent<Image>().color);
@@ -192,41 +181,34 @@ namespace Game.Tests
         public void TipsShowOnEventsHideAfterTwentySecondsAndCanBeTurnedOff()
         {
             using var game = new TestGame();
-            try
-            {
-                Assert.NotNull(game.Find("cameraTip"));
-                game.Wait(21);
-                Assert.Null(game.Find("cameraTip"));
+            Assert.NotNull(game.Find("cameraTip"));
+            game.Wait(21);
+            Assert.Null(game.Find("cameraTip"));
 
-                game.Click("playButton");
-                game.Wait(1);
-                Assert.NotNull(game.Find("cameraTip"));
+            game.Click("playButton");
+            game.Wait(1);
+            Assert.NotNull(game.Find("cameraTip"));
 
-                game.Click("shopButton");
-                game.Click("furnitureTabButton");
-                game.Click("chairItem");
-                Assert.NotNull(game.Find("placingTip"));
-                Assert.Null(game.Find("cameraTip"));
-                ClickAt(game, new Vector3(1, 0, 1));
-                ClickAt(game, new Vector3(1, 0.5f, 1));
-                Assert.NotNull(game.Find("interactionTip"));
-                EngineHost.PressKey(KeyCode.Escape);
-                game.Step(2);
-                Assert.NotNull(game.Find("cameraTip"));
-                game.Click("wallsTabButton");
-                game.Click("wallItem7");
-                Assert.NotNull(game.Find("paintTip"));
+            game.Click("shopButton");
+            game.Click("furnitureTabButton");
+            game.Click("chairItem");
+            Assert.NotNull(game.Find("placingTip"));
+            Assert.Null(game.Find("cameraTip"));
+            ClickAt(game, new Vector3(1, 0, 1));
+            ClickAt(game, new Vector3(1, 0.5f, 1));
+            Assert.NotNull(game.Find("interactionTip"));
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step(2);
+            Assert.NotNull(game.Find("cameraTip"));
+            game.Click("wallsTabButton");
+            game.Click("wallItem7");
+            Assert.NotNull(game.Find("paintTip"));
 
-                game.Click("tipsToggle");
-                Assert.Null(game.Find("cameraTip"));
-                GameManager.UpdateGameState(GameState.Placing);
-                game.Step();
-                Assert.Null(game.Find("cameraTip"));
-            }
-            finally
-            {
-                TipsManager.TipsAllowed = true;
-            }
+            game.Click("tipsToggle");
+            Assert.Null(game.Find("cameraTip"));
+            GameManager.UpdateGameState(GameState.Placing);
+            game.Step();
+            Assert.Null(game.Find("cameraTip"));
         }
 
         [Fact]

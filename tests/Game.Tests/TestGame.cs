@@ -32,6 +32,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
             Environment.SetEnvironmentVariable("STEAM_WORKSHOP_DIR", Path.Combine(Folder, "workshop"));
             Environment.SetEnvironmentVariable("TWITTER_STANDIN_STATE", Path.Combine(Folder, "twitter.json"));
+            Environment.CurrentDirectory = Folder;
             EngineHost.DataPath = Path.Combine(Folder, "data");
             EngineHost.PersistentDataPath = Path.Combine(Folder, "persistent");
             if (build) Scene.Build();
@@ -72,6 +73,7 @@ namespace Game.Tests
         public void Dispose()
         {
             Scene.Teardown();
+            Environment.CurrentDirectory = Path.GetTempPath();
             Directory.Delete(Folder, true);
         }
     }

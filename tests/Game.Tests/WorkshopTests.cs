@@ -109,7 +109,7 @@ namespace Game.Tests
                 ("rug.obj", "mtllib rug.mtl\nv 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf -1 -2 -3\n"));
             WriteItem(game, 4, "furniture", ("broken.bin", ""), ("broken.obj", "v 0 0 0\n"));
             Scene.Build();
-            game.Step(10);
+            game.Wait(0.5f);
 
             Assert.Equal("Loading workshop items... 4/4", Text(game, "loadingWorkshopText"));
             Assert.Equal(new Vector4(2, 3, 0, 0), Storage.GetWallMaterial("paper").material.GetVector(Shader.PropertyToID("_Tiling")));
@@ -141,7 +141,7 @@ namespace Game.Tests
 
             Directory.Delete(Path.Combine(game.Folder, "workshop", "1"), true);
             game.Restart();
-            game.Step(10);
+            game.Wait(0.5f);
             Assert.False(Directory.Exists(Path.Combine(Application.dataPath, "Wallpapers", "Workshop", "paper")));
             Assert.False(File.Exists("WorkshopWallpapers/paper.bin"));
             Assert.True(File.Exists("WorkshopFloors/parquet.bin"));

@@ -31,51 +31,42 @@ namespace GeneralSystems
             public string tab;
             public string layer = "Furniture";
             public Vector3 size;
-            public Color color;
             public bool onWall;
             public bool surface;
             public string component;
             public bool addressable;
             public Vector3 defaultRotation;
-            public List<string> placeableSurfaces = new List<string>();
-            public List<string> collideSurfaces = new List<string>();
+            public List<string> placeableSurfaces = new List<string> { "Floor", "AditionalSurface" };
+            public List<string> collideSurfaces = new List<string> { "Furniture", "Walls" };
             public bool requireDlc;
             public uint dlcAppId;
             public bool isNew;
             public bool isUpdated;
         }
 
-        public static IEnumerable<FurnitureData> Furniture
+        public static IEnumerable<FurnitureData> Furniture => Items.Values;
+
+        private static Dictionary<string, FurnitureData> Items
         {
             get
             {
                 if (_prefabsParent == null) LoadCatalogue();
-                return _furniture.Values;
+                return _furniture;
             }
         }
 
-        public static GameObject GetObjectDefaultPrefab(string type) => GetFurniture(type).defaultPrefab;
-        public static AssetReference GetObjectPrefab(string type) => GetFurniture(type).prefab;
-        public static Vector3 GetObjectDefaultRotation(string type) => GetFurniture(type).defaultRotation;
-        public static LayerMask GetObjectPlaceableSurfaces(string type) => GetFurniture(type).placeableSurfaces;
-        public static LayerMask GetObjectCollideSurface(string type) => GetFurniture(type).collideSurfaces;
-        public static Sprite GetObjectIcon(string type) => GetFurniture(type).icon;
-        public static bool GetObjectRequireDlc(string type) => GetFurniture(type).requireDlc;
-        public static AppId_t GetObjectDlcAppID(string type) => new AppId_t(GetFurniture(type).dlcAppId);
-        public static bool GetItemIsNew(string type) => GetFurniture(type).isNew;
-        public static bool GetItemIsUpdated(string type) => GetFurniture(type).isUpdated;
+        public static GameObject GetObjectDefaultPrefab(string type) => Items[type].defaultPrefab;
+        public static AssetReference GetObjectPrefab(string type) => Items[type].prefab;
+        public static Vector3 GetObjectDefaultRotation(string type) => Items[type].defaultRotation;
+        public static LayerMask GetObjectPlaceableSurfaces(string type) => Items[type].placeableSurfaces;
+        public static LayerMask GetObjectCollideSurface(string type) => Items[type].collideSurfaces;
+        public static Sprite GetObjectIcon(string type) => Items[type].icon;
+        public static bool GetObjectRequireDlc(string type) => Items[type].requireDlc;
+        public static AppId_t GetObjectDlcAppID(string type) => new AppId_t(Items[type].dlcAppId);
+        public static bool GetItemIsNew(string type) => Items[type].isNew;
+        public static bool GetItemIsUpdated(string type) => Items[type].isUpdated;
 
-        public static void AddWorkshopFurniture(FurnitureData data)
-        {
-            if (_prefabsParent == null) LoadCatalogue();
-            _furniture[data.type] = data;
-        }
-
-        private static FurnitureData GetFurniture(string type)
-        {
-            if (_prefabsParent == null) LoadCatalogue();
-            return _furniture[type];
-        }
+        public static void AddWorkshopFurniture(FurnitureData data) => Items[data.type] = data;
 
         private static void LoadCatalogue()
         {
@@ -87,7 +78,6 @@ namespace GeneralSystems
             foreach (var item in catalogue.items)
             {
                 var data = ScriptableObject.CreateInstance<FurnitureData>();
-                data.name = item.type;
                 data.type = item.type;
                 data.tab = item.tab;
                 data.defaultRotation = item.defaultRotation;
@@ -118,8 +108,7 @@ namespace GeneralSystems
             prefab.transform.SetParent(_prefabsParent.transform);
             prefab.transform.localScale = Vector3.one * BASE_OBJECT_SCALE;
             prefab.GetComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(center, size) };
-            var material = new Material(Shader.Find("Standard")) { color = item.color };
-            prefab.GetComponent<Renderer>().sharedMaterials = new[] { material };
+            var material = prefab.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 
             if (item.surface)
             {
@@ -135,8 +124,7 @@ namespace GeneralSystems
             {
                 case "lamp":
                     material.EnableKeyword("_EMISSION");
-                    var light = new GameObject("light");
-                    light.transform.SetParent(prefab.transform, false);
+                    new GameObject("light", typeof(Light)).transform.SetParent(prefab.transform, false);
                     prefab.AddComponent<EmissionLightWithSwitchAlwaysOn>();
                     break;
                 case "pet":

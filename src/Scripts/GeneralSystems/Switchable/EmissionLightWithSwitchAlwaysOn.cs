@@ -10,13 +10,13 @@ namespace GeneralSystems.Switchable
 
         [SerializeField] private int emissionMaterialIndex;
 
-        private GameObject _light;
+        private Light _light;
 
         public bool IsOn { get; private set; }
 
         private void Awake()
         {
-            _light = transform.GetChild(0).gameObject;
+            _light = GetComponentInChildren<Light>();
         }
 
         private void Start()
@@ -27,7 +27,7 @@ namespace GeneralSystems.Switchable
         public void SwitchActiveState()
         {
             IsOn = !IsOn;
-            _light.SetActive(IsOn);
+            _light.enabled = IsOn;
             var material = GetComponent<FurniturePiece>().materials[emissionMaterialIndex];
             material.SetColor(EmissionColor, IsOn ? material.color * EMISSION_INTENSITY : Color.black);
         }

@@ -32,9 +32,9 @@ namespace Placing
             if (piece == null) return;
 
             objectSelected = true;
-            OnObjectSelected?.Invoke();
             PlacingObjects.instance.CreatePlacingCommand(piece.gameObject, false);
             PlacingObjects.instance.SetHoveringObject(piece.gameObject, piece.type);
+            OnObjectSelected?.Invoke();
         }
 
         private void EndSelection()
