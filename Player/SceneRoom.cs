@@ -117,7 +117,7 @@ namespace Player
 
         private static void RoomSurface(string name, Transform wall, int materialIndex)
         {
-            var surface = Box(name, wall, "WallSurface", new Vector3(0, 0, -0.55f), new Vector3(1, 1, 0.1f));
+            var surface = Box(name, wall, "WallSurface", new Vector3(-0.55f, 0, 0), new Vector3(0.1f, 1, 1));
             if (materialIndex > 0) Set(surface.AddComponent<WallColorSurface>(), "materialIndex", materialIndex);
         }
 

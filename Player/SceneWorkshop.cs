@@ -9,46 +9,35 @@ namespace Player
 {
     public static partial class Scene
     {
-        public static GameObject UploadError;
-        public static GameObject UploadNotification;
-
         static partial void BuildWorkshop()
         {
-            var workshop = Obj("steamWorkshop");
-            workshop.AddComponent<SteamWorkshop>();
-            workshop.AddComponent<MaterialConverter>();
-            workshop.AddComponent<FurnitureSoGenerator>();
-            workshop.AddComponent<WorkshopDownloader>();
-            var lit = new Material(Shader.Find("Standard")) { name = "workshopBase" };
+            var workshop = Obj("steamWorkshop", null, typeof(SteamWorkshop), typeof(MaterialConverter), typeof(FurnitureSoGenerator), typeof(WorkshopDownloader));
+            var lit = new Material(Shader.Find("Standard"));
             var loader = workshop.AddComponent<ModelLoader>();
             Set(loader, "transparentMaterial", new Material(lit) { name = "workshopTransparent" });
             Set(loader, "emissionMaterial", new Material(lit) { name = "workshopEmission" });
             Set(workshop.AddComponent<WallpaperSoGenerator>(), "baseMaterial", lit);
-            var walls = workshop.AddComponent<WorkshopWallsHolder>();
-            Set(Set(walls, "wallView", WorkshopWallsView), "menuItemWall", MenuItem<MenuItemWall>("workshopMenuItemWall", "workshopWallItem", 1));
-            var floors = workshop.AddComponent<WorkshopFloorsHolder>();
-            Set(Set(floors, "floorView", WorkshopFloorsView), "menuItemFloor", MenuItem<MenuItemFloor>("workshopMenuItemFloor", "workshopFloorItem", 1));
+            Set(Set(workshop.AddComponent<WorkshopWallsHolder>(), "wallView", WorkshopWallsView), "menuItemWall", MenuItem<MenuItemWall>("workshopMenuItemWall", "workshopWallItem", 1));
+            Set(Set(workshop.AddComponent<WorkshopFloorsHolder>(), "floorView", WorkshopFloorsView), "menuItemFloor", MenuItem<MenuItemFloor>("workshopMenuItemFloor", "workshopFloorItem", 1));
 
             var loading = Text("loadingWorkshopText", Ui);
             loading.enabled = false;
             Set(loading.gameObject.AddComponent<LoadingWorkshopItemsUI>(), "textField", loading);
 
             var messages = WorkshopPanel.gameObject.AddComponent<UploadMessagesManager>();
-            UploadError = UploadMessage("uploadError");
-            UploadNotification = UploadMessage("uploadNotification");
-            Set(Set(messages, "errorCanvasGroup", UploadError.GetComponent<CanvasGroup>()), "notificationCanvasGroup", UploadNotification.GetComponent<CanvasGroup>());
+            Set(Set(messages, "errorCanvasGroup", UploadMessage("uploadError", false)), "notificationCanvasGroup", UploadMessage("uploadNotification", true));
 
             var tabs = new List<WorkshopTabButton> { UploadTab("wallpaper", "Wallpaper"), UploadTab("floor", "Floor") };
             Set(Set(WorkshopPanel.gameObject.AddComponent<WorkshopUI>(), "inactiveColor", Color.gray), "allButtons", tabs);
         }
 
-        private static GameObject UploadMessage(string name)
+        private static CanvasGroup UploadMessage(string name, bool notification)
         {
             var message = Image(name, WorkshopPanel);
-            message.gameObject.AddComponent<CanvasGroup>().alpha = 0;
-            var text = Text(name + "Text", message.transform).gameObject.AddComponent<UploadMessageText>();
-            Set(text, "notification", name == "uploadNotification");
-            return message.gameObject;
+            Set(Text(name + "Text", message.transform).gameObject.AddComponent<UploadMessageText>(), "notification", notification);
+            var group = message.gameObject.AddComponent<CanvasGroup>();
+            group.alpha = 0;
+            return group;
         }
 
         private static WorkshopTabButton UploadTab(string name, string tag)
@@ -68,7 +57,7 @@ namespace Player
                 slider.value = 1;
                 Set(upload, axis + "Slider", slider);
             }
-            Set(upload, "previewMaterial", new Material(Shader.Find("Standard")) { name = name + "Preview" });
+            Set(upload, "previewMaterial", new Material(Shader.Find("Standard")));
             Set(upload, "red", Color.red);
             Set(upload, "idPathImage", Image(name + "IdPathImage", view));
             Set(upload, "tags", new List<string> { tag });

@@ -8,18 +8,18 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InCirc, InExpo, OutBounce }
+    public enum Ease { OutQuad, InCirc, InExpo, OutBounce }
 
     public class Tween
     {
         private static readonly List<Tween> Active = new List<Tween>();
         internal object target;
         internal float duration, delay, elapsed;
-        internal Ease ease = Ease.OutQuad;
+        internal Ease ease;
         internal TweenCallback onComplete;
-        internal Action begin;
-        internal Action<float> apply;
-        private bool _started, _done;
+        private readonly Func<Action<float>> _start;
+        private Action<float> _apply;
+        private bool _done;
 
         static Tween()
         {
@@ -30,25 +30,29 @@ namespace DG.Tweening
             EngineHost.Resetting += () => Active.Clear();
         }
 
-        internal Tween(object target, float duration, Action begin, Action<float> apply)
+        internal Tween(object target, float duration, Func<Action<float>> start)
         {
             this.target = target;
             this.duration = duration;
-            this.begin = begin;
-            this.apply = apply;
+            _start = start;
             Active.Add(this);
         }
 
-        internal void Kill(bool complete = false)
+        internal void Kill()
         {
-            if (complete) Complete();
             _done = true;
             Active.Remove(this);
         }
 
         internal void Complete()
         {
-            if (!_done) Finish();
+            if (_done) return;
+            Kill();
+            if (TargetGone) return;
+            Apply(1f);
+            if (onComplete == null) return;
+            try { onComplete(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         private bool TargetGone => target is UnityEngine.Object o && o == null;
@@ -59,46 +63,27 @@ namespace DG.Tweening
             if (TargetGone) { Kill(); return; }
             elapsed += dt;
             if (elapsed < delay) return;
-            if (elapsed - delay >= duration) { Finish(); return; }
-            Start();
-            apply(Evaluate(ease, (elapsed - delay) / duration));
+            if (elapsed - delay >= duration) { Complete(); return; }
+            Apply(Evaluate(ease, (elapsed - delay) / duration));
         }
 
-        private void Start()
+        // The start value is read when the tween first runs.
+        private void Apply(float eased)
         {
-            if (_started) return;
-            _started = true;
-            begin();
+            _apply ??= _start();
+            _apply(eased);
         }
 
-        private void Finish()
+        internal static void ForTarget(object target, Action<Tween> action)
         {
-            Kill();
-            if (TargetGone) return;
-            Start();
-            apply(1f);
-            if (onComplete == null) return;
-            try { onComplete(); }
-            catch (Exception e) { Debug.LogException(e); }
-        }
-
-        internal static int ForTarget(object target, Action<Tween> action)
-        {
-            var n = 0;
             foreach (var t in Active.ToArray())
-            {
-                if (!ReferenceEquals(t.target, target) || t._done) continue;
-                action(t);
-                n++;
-            }
-            return n;
+                if (ReferenceEquals(t.target, target) && !t._done) action(t);
         }
 
         private static float Evaluate(Ease ease, float t)
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.InCirc: return 1f - Mathf.Sqrt(1f - t * t);
                 case Ease.InExpo: return t == 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
                 case Ease.OutBounce:
@@ -112,62 +97,50 @@ namespace DG.Tweening
         }
     }
 
-    public class Tweener : Tween
-    {
-        internal Tweener(object target, float duration, Action begin, Action<float> apply) : base(target, duration, begin, apply) { }
-    }
-
     public static class TweenSettingsExtensions
     {
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease == Ease.Unset ? Ease.OutQuad : ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static Tween OnComplete(this Tween t, TweenCallback action) { t.onComplete = action; return t; }
+        public static Tween SetEase(this Tween t, Ease ease) { t.ease = ease; return t; }
+        public static Tween SetDelay(this Tween t, float delay) { t.delay = delay; return t; }
     }
 
     public static class ShortcutExtensions
     {
-        private static Tweener To(object target, float duration, Func<float> get, Action<float> set, float end)
-        {
-            float start = 0f;
-            return new Tweener(target, duration, () => start = get(), e => set(e >= 1f ? end : start + (end - start) * e));
-        }
+        private static Tween To<T>(object target, float duration, Func<T> get, Action<T> set, T end, Func<T, T, float, T> lerp) =>
+            new Tween(target, duration, () =>
+            {
+                var start = get();
+                return e => set(e >= 1f ? end : lerp(start, end, e));
+            });
 
-        private static Tweener To(object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 end)
-        {
-            var start = Vector3.zero;
-            return new Tweener(target, duration, () => start = get(), e => set(e >= 1f ? end : Vector3.LerpUnclamped(start, end, e)));
-        }
+        private static Tween To(object target, float duration, Func<float> get, Action<float> set, float end) =>
+            To(target, duration, get, set, end, (a, b, e) => a + (b - a) * e);
 
-        public static Tweener DOMove(this Transform t, Vector3 end, float duration) =>
-            To(t, duration, () => t.position, v => t.position = v, end);
+        public static Tween DOMove(this Transform t, Vector3 end, float duration) =>
+            To(t, duration, () => t.position, v => t.position = v, end, Vector3.LerpUnclamped);
 
-        public static Tweener DOMoveX(this Transform t, float end, float duration) =>
+        public static Tween DOMoveX(this Transform t, float end, float duration) =>
             To(t, duration, () => t.position.x, x => { var p = t.position; p.x = x; t.position = p; }, end);
 
-        public static Tweener DOMoveY(this Transform t, float end, float duration) =>
+        public static Tween DOMoveY(this Transform t, float end, float duration) =>
             To(t, duration, () => t.position.y, y => { var p = t.position; p.y = y; t.position = p; }, end);
 
-        public static Tweener DOLocalMoveX(this Transform t, float end, float duration) =>
+        public static Tween DOLocalMoveX(this Transform t, float end, float duration) =>
             To(t, duration, () => t.localPosition.x, x => { var p = t.localPosition; p.x = x; t.localPosition = p; }, end);
 
-        public static Tweener DOScale(this Transform t, Vector3 end, float duration) =>
-            To(t, duration, () => t.localScale, v => t.localScale = v, end);
+        public static Tween DOScale(this Transform t, Vector3 end, float duration) =>
+            To(t, duration, () => t.localScale, v => t.localScale = v, end, Vector3.LerpUnclamped);
 
-        public static Tweener DOScale(this Transform t, float end, float duration) => DOScale(t, new Vector3(end, end, end), duration);
+        public static Tween DOScale(this Transform t, float end, float duration) => DOScale(t, new Vector3(end, end, end), duration);
 
-        public static Tweener DOColor(this Graphic g, Color end, float duration)
-        {
-            var start = Color.white;
-            return new Tweener(g, duration, () => start = g.color, e => g.color = e >= 1f ? end : start + (end - start) * e);
-        }
+        public static Tween DOColor(this Graphic g, Color end, float duration) =>
+            To(g, duration, () => g.color, c => g.color = c, end, (a, b, e) => a + (b - a) * e);
 
-        public static Tweener DOFade(this CanvasGroup g, float end, float duration) =>
+        public static Tween DOFade(this CanvasGroup g, float end, float duration) =>
             To(g, duration, () => g.alpha, a => g.alpha = a, end);
 
-        public static int DOKill(this Component target, bool complete = false) =>
-            Tween.ForTarget(target, t => t.Kill(complete));
+        public static void DOKill(this Component target) => Tween.ForTarget(target, t => t.Kill());
 
-        public static int DOComplete(this Component target, bool withCallbacks = false) =>
-            Tween.ForTarget(target, t => t.Complete());
+        public static void DOComplete(this Component target) => Tween.ForTarget(target, t => t.Complete());
     }
 }

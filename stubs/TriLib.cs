@@ -10,20 +10,13 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        private static string s_queuedFile;
         private static List<Action> s_later;
 
-        /// <summary>The answer to the next file dialog (StandaloneFileBrowser.OpenFilePanelAsync).</summary>
-        public static void QueueFile(string path) => s_queuedFile = path;
+        internal static string QueuedFile { get; private set; }
 
-        internal static string TakeQueuedFile()
-        {
-            var file = s_queuedFile;
-            s_queuedFile = null;
-            return file;
-        }
+        public static void QueueFile(string path) => QueuedFile = path;
 
-        /// <summary>Runs an action in the next frame's Tick, as results of background work reach Unity's main thread.</summary>
+        // Runs an action in the next frame's Tick, as background work's results reach Unity's main thread.
         internal static void Later(Action action)
         {
             if (s_later == null)
@@ -35,7 +28,7 @@ namespace UnityEngine
                     s_later.Clear();
                     foreach (var run in due) Raise(run);
                 };
-                Resetting += () => { s_later.Clear(); s_queuedFile = null; };
+                Resetting += () => { s_later.Clear(); QueuedFile = null; };
             }
             s_later.Add(action);
         }
@@ -51,59 +44,47 @@ namespace TriLibCore
         public GameObject RootGameObject;
     }
 
-    public interface IContextualizedError
+    public interface IContextualizedError { }
+
+    public class ContextualizedError : Exception, IContextualizedError
     {
-        object GetContext();
-    }
-
-    public class ContextualizedError<T> : Exception, IContextualizedError
-    {
-        private readonly T _context;
-
-        public ContextualizedError(Exception innerException, T context) : base(innerException.Message, innerException) => _context = context;
-
-        public object GetContext() => _context;
+        public ContextualizedError(Exception innerException) : base(innerException.Message, innerException) { }
     }
 
     public static class AssetLoader
     {
-        public static AssetLoaderOptions CreateDefaultLoaderOptions(bool generateAssets = false, bool supressWarning = false) => new AssetLoaderOptions();
+        public static AssetLoaderOptions CreateDefaultLoaderOptions(bool generateAssets) => new AssetLoaderOptions();
 
-        public static AssetLoaderContext LoadModelFromFile(string path, Action<AssetLoaderContext> onLoad = null, Action<AssetLoaderContext> onMaterialsLoad = null,
-            Action<AssetLoaderContext, float> onProgress = null, Action<IContextualizedError> onError = null, GameObject wrapperGameObject = null,
-            AssetLoaderOptions assetLoaderOptions = null, object customContextData = null, bool haltTask = false)
+        public static AssetLoaderContext LoadModelFromFile(string path, Action<AssetLoaderContext> onLoad, Action<AssetLoaderContext> onMaterialsLoad,
+            Action<AssetLoaderContext, float> onProgress, Action<IContextualizedError> onError, GameObject wrapperGameObject, AssetLoaderOptions assetLoaderOptions)
         {
             var context = new AssetLoaderContext();
             EngineHost.Later(() =>
             {
                 try
                 {
-                    context.RootGameObject = ReadObj(path, wrapperGameObject);
+                    context.RootGameObject = ReadObj(path);
                 }
                 catch (Exception e)
                 {
-                    onError?.Invoke(new ContextualizedError<AssetLoaderContext>(e, context));
+                    onError(new ContextualizedError(e));
                     return;
                 }
-                onProgress?.Invoke(context, 1f);
-                onLoad?.Invoke(context);
-                EngineHost.Later(() => onMaterialsLoad?.Invoke(context));
+                onLoad(context);
+                EngineHost.Later(() => onMaterialsLoad(context));
             });
             return context;
         }
 
-        // root > model (all faces; MeshFilter, MeshRenderer with a material per usemtl, coloured by the library's Kd) > one child per object/group with its MeshFilter
-        private static GameObject ReadObj(string path, GameObject wrapper)
+        // root > model (MeshFilter, MeshRenderer with a material per usemtl) > one child per object/group with its MeshFilter (meshes only keep bounds)
+        private static GameObject ReadObj(string path)
         {
             var positions = new List<Vector3>();
             var groups = new List<(string name, List<Vector3> vertices)>();
             var materials = new List<string>();
-            var colors = new Dictionary<string, Color>();
-            var lines = new Queue<string>(File.ReadAllLines(path));
-            string current = null;
-            while (lines.TryDequeue(out var line))
+            foreach (var line in File.ReadAllLines(path))
             {
-                var part = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                var part = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (part.Length < 2) continue;
                 switch (part[0])
                 {
@@ -117,33 +98,20 @@ namespace TriLibCore
                     case "usemtl":
                         if (!materials.Contains(part[1])) materials.Add(part[1]);
                         break;
-                    case "mtllib":
-                        var library = Path.Combine(Path.GetDirectoryName(path) ?? "", part[1]);
-                        if (File.Exists(library)) Array.ForEach(File.ReadAllLines(library), lines.Enqueue);
-                        break;
-                    case "newmtl":
-                        current = part[1];
-                        break;
-                    case "Kd":
-                        colors[current] = new Color(Number(part[1]), Number(part[2]), Number(part[3]));
-                        break;
                     case "f":
                         if (groups.Count == 0) groups.Add(("default", new List<Vector3>()));
-                        var corners = part.Skip(1).Select(corner => int.Parse(corner.Split('/')[0], CultureInfo.InvariantCulture))
-                            .Select(index => positions[index < 0 ? positions.Count + index : index - 1]).ToArray();
-                        for (var i = 1; i < corners.Length - 1; i++)
-                            groups[^1].vertices.AddRange(new[] { corners[0], corners[i], corners[i + 1] });
+                        groups[^1].vertices.AddRange(part.Skip(1).Select(corner => positions[int.Parse(corner.Split('/')[0]) - 1]));
                         break;
                 }
             }
             groups.RemoveAll(group => group.vertices.Count == 0);
             if (groups.Count == 0) throw new InvalidDataException("No faces in " + path);
 
-            var root = wrapper ? wrapper : new GameObject(Path.GetFileNameWithoutExtension(path));
+            var root = new GameObject(Path.GetFileNameWithoutExtension(path));
             var model = new GameObject(root.name);
             model.transform.SetParent(root.transform, false);
-            model.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = root.name, vertices = groups.SelectMany(group => group.vertices).ToArray() };
-            model.AddComponent<MeshRenderer>().sharedMaterials = materials.Select(name => new Material(Shader.Find("Standard")) { name = name, color = colors.TryGetValue(name, out var color) ? color : Color.white }).ToArray();
+            model.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = root.name, vertices = positions.ToArray() };
+            model.AddComponent<MeshRenderer>().sharedMaterials = materials.Select(name => new Material(Shader.Find("Standard")) { name = name }).ToArray();
             foreach (var (name, vertices) in groups)
             {
                 var child = new GameObject(name);
@@ -159,17 +127,7 @@ namespace TriLibCore
 
 namespace TriLibCore.SFB
 {
-    public struct ExtensionFilter
-    {
-        public string Name;
-        public string[] Extensions;
-
-        public ExtensionFilter(string filterName, params string[] filterExtensions)
-        {
-            Name = filterName;
-            Extensions = filterExtensions;
-        }
-    }
+    public record struct ExtensionFilter(string Name, params string[] Extensions);
 
     public class ItemWithStream
     {
@@ -178,10 +136,11 @@ namespace TriLibCore.SFB
 
     public static class StandaloneFileBrowser
     {
-        /// <summary>Answers with the file queued by EngineHost.QueueFile; with none queued, one item with an empty Name (a cancelled dialog).</summary>
+        // With no file queued: one item with an empty Name, a cancelled dialog.
         public static void OpenFilePanelAsync(string title, string directory, ExtensionFilter[] extensions, bool multiselect, Action<IList<ItemWithStream>> cb)
         {
-            var file = EngineHost.TakeQueuedFile() ?? "";
+            var file = EngineHost.QueuedFile ?? "";
+            EngineHost.QueueFile(null);
             EngineHost.Later(() => cb(new List<ItemWithStream> { new ItemWithStream { Name = file } }));
         }
     }

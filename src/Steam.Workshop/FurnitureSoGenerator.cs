@@ -9,9 +9,6 @@ namespace Steam.Workshop
     {
         public static FurnitureSoGenerator instance;
 
-        private const string WORKSHOP_TAB = "workshop";
-        private const string CARPET_TAG = "Carpet/Mouse pad";
-
         private void Awake()
         {
             instance = this;
@@ -19,21 +16,17 @@ namespace Steam.Workshop
 
         public void GenerateSo(GameObject model, string fileName, string[] tags)
         {
-            var isCarpet = tags.Contains(CARPET_TAG);
+            var isCarpet = tags.Contains("Carpet/Mouse pad");
             var icon = WorkshopUtilities.GetImageFromFolder(Application.dataPath + "/Furniture/Workshop/" + fileName);
-
             var data = ScriptableObject.CreateInstance<FurnitureData>();
-            data.name = fileName;
             data.type = fileName;
-            data.tab = WORKSHOP_TAB;
+            data.tab = "workshop";
             data.defaultPrefab = model;
             data.placeableSurfaces = isCarpet ? LayerMask.GetMask("Floor") : LayerMask.GetMask("Floor", "AditionalSurface");
             data.collideSurfaces = LayerMask.GetMask(isCarpet ? "Carpets" : "Furniture", "Walls");
-            data.icon = Sprite.Create(icon, new Rect(0.0f, 0.0f, icon.width, icon.height), Vector2.zero);
-
+            data.icon = Sprite.Create(icon, new Rect(0, 0, icon.width, icon.height), Vector2.zero);
             Storage.AddWorkshopFurniture(data);
             FurnitureHolder.instance.AddItem(data);
-
             SteamWorkshop.singleton.fetchedContent = true;
         }
     }

@@ -1,4 +1,5 @@
-using System.IO;
+using System;
+using System.Linq;
 using UnityEngine;
 
 namespace Steam.Workshop
@@ -12,22 +13,8 @@ namespace Steam.Workshop
             instance = this;
         }
 
-        public byte[] ConvertToBinary(Vector2 tiling, int version)
-        {
-            using var stream = new MemoryStream();
-            using (var writer = new BinaryWriter(stream))
-            {
-                writer.Write(tiling.x);
-                writer.Write(tiling.y);
-                writer.Write(version);
-            }
-            return stream.ToArray();
-        }
+        public byte[] ConvertToBinary(Vector2 tiling, int version) => BitConverter.GetBytes(tiling.x).Concat(BitConverter.GetBytes(tiling.y)).ToArray();
 
-        public Vector2 BytesToVector2(byte[] bytes)
-        {
-            using var reader = new BinaryReader(new MemoryStream(bytes));
-            return new Vector2(reader.ReadSingle(), reader.ReadSingle());
-        }
+        public Vector2 BytesToVector2(byte[] bytes) => new Vector2(BitConverter.ToSingle(bytes, 0), BitConverter.ToSingle(bytes, 4));
     }
 }

@@ -20,9 +20,7 @@ public class SteamWorkshop : MonoBehaviour
     private CallResult<SubmitItemUpdateResult_t> _submitItemResult;
     private CallResult<SteamUGCQueryCompleted_t> _queryResult;
 
-    private string _fileName, _title, _description, _imagePath;
-    private byte[] _data;
-    private string[] _tags;
+    private Action<UGCUpdateHandle_t> _submitItem;
 
     private void Awake()
     {
@@ -34,19 +32,20 @@ public class SteamWorkshop : MonoBehaviour
 
     public void SaveToWorkshop(string fileName, byte[] data, string title, string description, string[] tags, string imagePath)
     {
-        _fileName = fileName;
-        _data = data;
-        _title = title;
-        _description = description;
-        _tags = tags;
-        _imagePath = imagePath;
-
-        if (!SteamRemoteStorage.FileWrite(fileName, data, data.Length))
+        var contentFolder = Path.Combine(Application.persistentDataPath, "WorkshopUpload", Path.GetFileNameWithoutExtension(fileName));
+        Directory.CreateDirectory(contentFolder);
+        File.WriteAllBytes(Path.Combine(contentFolder, fileName), data);
+        File.Copy(imagePath, Path.Combine(contentFolder, Path.GetFileName(imagePath)), true);
+        SteamRemoteStorage.FileWrite(fileName, data, data.Length);
+        _submitItem = handle =>
         {
-            EndUpload(false);
-            return;
-        }
-
+            SteamUGC.SetItemTitle(handle, title);
+            SteamUGC.SetItemDescription(handle, description);
+            SteamUGC.SetItemTags(handle, tags);
+            SteamUGC.SetItemPreview(handle, imagePath);
+            SteamUGC.SetItemContent(handle, contentFolder);
+            _submitItemResult.Set(SteamUGC.SubmitItemUpdate(handle, title));
+        };
         _createItemResult.Set(SteamUGC.CreateItem(SteamUtils.GetAppID(), EWorkshopFileType.k_EWorkshopFileTypeCommunity));
     }
 
@@ -57,25 +56,10 @@ public class SteamWorkshop : MonoBehaviour
             EndUpload(false);
             return;
         }
-
-        var contentFolder = Path.Combine(Application.persistentDataPath, "WorkshopUpload", Path.GetFileNameWithoutExtension(_fileName));
-        Directory.CreateDirectory(contentFolder);
-        File.WriteAllBytes(Path.Combine(contentFolder, _fileName), _data);
-        File.Copy(_imagePath, Path.Combine(contentFolder, Path.GetFileName(_imagePath)), true);
-
-        var handle = SteamUGC.StartItemUpdate(SteamUtils.GetAppID(), result.m_nPublishedFileId);
-        SteamUGC.SetItemTitle(handle, _title);
-        SteamUGC.SetItemDescription(handle, _description);
-        SteamUGC.SetItemTags(handle, _tags);
-        SteamUGC.SetItemPreview(handle, _imagePath);
-        SteamUGC.SetItemContent(handle, contentFolder);
-        _submitItemResult.Set(SteamUGC.SubmitItemUpdate(handle, _title));
+        _submitItem(SteamUGC.StartItemUpdate(SteamUtils.GetAppID(), result.m_nPublishedFileId));
     }
 
-    private void OnItemSubmitted(SubmitItemUpdateResult_t result, bool ioFailure)
-    {
-        EndUpload(!ioFailure && result.m_eResult == EResult.k_EResultOK);
-    }
+    private void OnItemSubmitted(SubmitItemUpdateResult_t result, bool ioFailure) => EndUpload(!ioFailure && result.m_eResult == EResult.k_EResultOK);
 
     private void EndUpload(bool success)
     {
@@ -91,10 +75,7 @@ public class SteamWorkshop : MonoBehaviour
         _queryResult.Set(SteamUGC.SendQueryUGCRequest(SteamUGC.CreateQueryUGCDetailsRequest(items, count)));
     }
 
-    private void OnQueryCompleted(SteamUGCQueryCompleted_t result, bool ioFailure)
-    {
-        StartCoroutine(DownloadItems(result, ioFailure ? 0 : result.m_unNumResultsReturned));
-    }
+    private void OnQueryCompleted(SteamUGCQueryCompleted_t result, bool ioFailure) => StartCoroutine(DownloadItems(result, ioFailure ? 0 : result.m_unNumResultsReturned));
 
     private IEnumerator DownloadItems(SteamUGCQueryCompleted_t result, uint count)
     {
@@ -113,15 +94,12 @@ public class SteamWorkshop : MonoBehaviour
             var binaryFolder = kind == "Furniture" ? "WorkshopItems/" : "Workshop" + kind + "/";
             Directory.CreateDirectory(itemFolder);
             foreach (var file in Directory.GetFiles(folder))
-            {
                 File.Copy(file, itemFolder + "/" + Path.GetFileName(file), true);
-            }
             Directory.CreateDirectory(binaryFolder);
             File.Copy(dataFile, binaryFolder + itemName + ".bin", true);
 
             OnItemDownloaded?.Invoke(itemName, tags);
             fetchedContent = false;
-
             if (kind == "Furniture")
                 ModelLoader.instance.LoadModel(Directory.GetFiles(itemFolder, "*.obj").FirstOrDefault(), itemName, tags);
             else if (kind == "Wallpapers")
@@ -131,7 +109,6 @@ public class SteamWorkshop : MonoBehaviour
 
             while (!fetchedContent) yield return null;
         }
-
         SteamUGC.ReleaseQueryUGCRequest(result.m_handle);
         OnAllItemsDownloaded?.Invoke();
     }

@@ -19,40 +19,35 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else _name = value; }
         }
 
-        public static bool operator ==(Object a, Object b)
-        {
-            bool an = a is null || a._destroyed, bn = b is null || b._destroyed;
-            return an || bn ? an && bn : ReferenceEquals(a, b);
-        }
-
+        public static bool operator ==(Object a, Object b) => !a ? !b : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !(o is null) && !o._destroyed;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && _destroyed;
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => $"{name} ({GetType().FullName})";
-
-        public static void Destroy(Object obj) { if (obj) EngineHost.QueueDestroy(obj); }
+        public static void Destroy(Object obj) { if (obj) EngineHost.PendingDestroy.Add(obj); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, position, rotation);
 
         private static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
         {
-            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var source = original as GameObject ?? ((Component)original).gameObject;
             var go = CloneTree(source, map);
-            foreach (var pair in map.ToArray()) if (pair.Value is Component c) CopyFields(pair.Key, c, map);
-            go.name = source.name + "(Clone)";
-            var t = go.transform;
-            t.Attach(parent);
-            if (position.HasValue) t.SetPositionAndRotation(position.Value, rotation);
             foreach (var pair in map)
             {
                 if (pair.Value is GameObject g) EngineHost.Objects.Add(g);
-                else if (pair.Value is MonoBehaviour mb) EngineHost.Behaviours.Add(mb);
+                else CopyFields(pair.Key, pair.Value, map);
+                if (pair.Value is MonoBehaviour mb) EngineHost.Behaviours.Add(mb);
             }
-            foreach (var pair in map.ToArray()) if (pair.Value is Component c) c.OnCloned((Component)pair.Key);
+            go.name = source.name + "(Clone)";
+            go.transform.Attach(parent);
+            if (position.HasValue)
+            {
+                go.transform.position = position.Value;
+                go.transform.rotation = rotation;
+            }
+            foreach (var pair in map) if (pair.Value is Component c) c.OnCloned((Component)pair.Key);
             if (go.activeInHierarchy) go.Propagate(true);
             return map[original];
         }
@@ -63,7 +58,7 @@ namespace UnityEngine
             map[source] = go;
             foreach (var c in source._components)
             {
-                var copy = (Component)New(c.GetType());
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy._go = go;
                 go._components.Add(copy);
                 map[c] = copy;
@@ -73,56 +68,28 @@ namespace UnityEngine
             return go;
         }
 
-        private static Object New(Type type) =>
-            (Object)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
-                ? Activator.CreateInstance(type, true)
-                : RuntimeHelpers.GetUninitializedObject(type));
+        internal const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        private static readonly Assembly Stubs = typeof(Object).Assembly;
-
-        private static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth = 0)
+        // Stand-in fields are copied whole; the game's only where Unity serializes them.
+        private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
-            for (var type = source.GetType(); type != null && type != typeof(object); type = type.BaseType)
-            {
-                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                    if (type.Assembly != Stubs && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && Serialized(f.FieldType))) continue;
-                    f.SetValue(target, CloneValue(f.GetValue(source), map, depth));
-                }
-            }
+            for (var type = source.GetType(); type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(Declared))
+                    if (type.Assembly == typeof(Object).Assembly ? !f.IsDefined(typeof(NonSerializedAttribute)) : IsSerialized(f))
+                        f.SetValue(target, CloneValue(f.GetValue(source), map));
         }
 
-        private static bool Serialized(Type t) =>
-            !typeof(Delegate).IsAssignableFrom(t) && (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-                || (t.IsArray && Serialized(t.GetElementType()))
-                || (t.IsGenericType ? t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0]) : t.IsClass && t.IsDefined(typeof(SerializableAttribute), false)));
+        internal static bool IsSerialized(FieldInfo f) =>
+            (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute));
 
-        private static object CloneValue(object value, Dictionary<Object, Object> map, int depth)
+        // Arrays and lists are copied with their Objects remapped; other values are shared.
+        private static object CloneValue(object value, Dictionary<Object, Object> map)
         {
-            switch (value)
-            {
-                case null: return null;
-                case Object o: return map.TryGetValue(o, out var mapped) ? mapped : o;
-                case string _: return value;
-                case Delegate d:
-                    return Delegate.Combine(d.GetInvocationList().Select(x => x.Target is Object target && map.TryGetValue(target, out var to)
-                        ? Delegate.CreateDelegate(x.GetType(), to, x.Method) : x).ToArray());
-                case Array a when depth < 10:
-                    var array = (Array)a.Clone();
-                    if (!a.GetType().GetElementType().IsPrimitive)
-                        for (var i = 0; i < a.Length; i++) array.SetValue(CloneValue(a.GetValue(i), map, depth + 1), i);
-                    return array;
-                case IList list when depth < 10 && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
-                    var copy = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (var item in list) copy.Add(CloneValue(item, map, depth + 1));
-                    return copy;
-            }
-            var type = value.GetType();
-            if (depth >= 10 || !type.IsClass || !type.IsDefined(typeof(SerializableAttribute), false) || type.IsGenericType || type.Assembly == typeof(object).Assembly) return value;
-            var clone = RuntimeHelpers.GetUninitializedObject(type);
-            CopyFields(value, clone, map, depth + 1);
-            return clone;
+            if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
+            if (!(value is IList list) || !(value is Array || value.GetType().IsGenericType)) return value;
+            var copy = value is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(value.GetType(), list);
+            for (var i = 0; i < copy.Count; i++) copy[i] = CloneValue(copy[i], map);
+            return copy;
         }
     }
 
@@ -138,7 +105,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            _transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+            _transform = new Transform();
             _transform._go = this;
             _components.Add(_transform);
             EngineHost.EnsureContext();
@@ -157,8 +124,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && !_destroyed && (_transform._parent is null || _transform._parent.gameObject.activeInHierarchy);
-
-        public static GameObject Find(string name) => EngineHost.Find(name);
 
         public void SetActive(bool value)
         {
@@ -185,7 +150,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type == typeof(RectTransform) && !(_transform is RectTransform)) _transform.ReplaceWith(new RectTransform());
@@ -211,23 +176,9 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var found = new List<T>();
-            Collect(this, found, includeInactive);
-            return found.ToArray();
-        }
-
-        private static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
-        {
-            if (!includeInactive && !go.activeInHierarchy) return;
-            found.AddRange(go._components.OfType<T>());
-            foreach (var child in go._transform._children) Collect(child.gameObject, found, includeInactive);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            for (var t = _transform; t != null; t = t._parent)
-                if ((includeInactive || t.gameObject.activeInHierarchy) && t.gameObject.TryGetComponent(out T c)) return c;
-            return default;
+            if (!includeInactive && !activeInHierarchy) return new T[0];
+            var inChildren = _transform._children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive));
+            return _components.OfType<T>().Concat(inChildren).ToArray();
         }
     }
 
@@ -237,13 +188,17 @@ namespace UnityEngine
         public GameObject gameObject => _go;
         public Transform transform => _go?._transform;
         internal virtual void OnCloned(Component source) { }
-        public Component GetComponent(Type type) => _go.GetComponent(type);
         public T GetComponent<T>() => _go.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => _go.TryGetComponent(out component);
-        public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t._parent)
+                if (t.gameObject.activeInHierarchy && t.gameObject.TryGetComponent(out T c)) return c;
+            return default;
+        }
     }
 
     public class Behaviour : Component
@@ -257,7 +212,7 @@ namespace UnityEngine
             {
                 if (_enabled == value) return;
                 _enabled = value;
-                if (!(this is MonoBehaviour mb) || !mb._awoken || !gameObject.activeInHierarchy) return;
+                if (!(this is MonoBehaviour mb) || !mb._awoken) return;
                 if (value) mb.Activate();
                 else mb.Disable();
             }
@@ -294,7 +249,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
         public static void print(object message) => Debug.Log(message);
     }
@@ -304,28 +258,25 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) => Seconds = seconds;
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour Owner;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Wait;
         internal double ResumeAt;
-        internal int Frame;
         internal bool Done;
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -10,19 +10,17 @@ namespace UnityEngine
     {
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal List<Transform> _children = new List<Transform>();
-        private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
-        private Vector3 _localScale = Vector3.one;
 
-        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = Normalize(value); }
-        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
-            get => _parent is null ? _localPosition : _parent.TransformPoint(_localPosition);
-            set => _localPosition = _parent is null ? value : _parent.InverseTransformPoint(value);
+            get => _parent is null ? localPosition : _parent.TransformPoint(localPosition);
+            set => localPosition = _parent is null ? value : _parent.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
@@ -32,21 +30,21 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        private Vector3 lossyScale => _parent is null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            var p = _localRotation * Vector3.Scale(point, _localScale) + _localPosition;
+            var p = _localRotation * Vector3.Scale(point, localScale) + localPosition;
             return _parent is null ? p : _parent.TransformPoint(p);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        private Vector3 InverseTransformPoint(Vector3 point)
         {
-            var p = Quaternion.Inverse(_localRotation) * ((_parent is null ? point : _parent.InverseTransformPoint(point)) - _localPosition);
-            return Vector3.Scale(p, Inverse(_localScale));
+            var p = Quaternion.Inverse(_localRotation) * ((_parent is null ? point : _parent.InverseTransformPoint(point)) - localPosition);
+            return Vector3.Scale(p, Inverse(localScale));
         }
 
         private static Quaternion Normalize(Quaternion q)
@@ -68,14 +66,8 @@ namespace UnityEngine
 
         public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
         {
-            _localPosition = localPosition;
+            this.localPosition = localPosition;
             this.localRotation = localRotation;
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
         }
 
         public Transform parent { get => _parent; set => SetParent(value); }
@@ -84,9 +76,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => _children[index];
         public Transform Find(string n) => _children.Find(c => c.name == n);
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform p, bool worldPositionStays = true)
         {
             if (p is object && p._destroyed) p = null;
             if (p == _parent || p == this) return;
@@ -98,7 +88,7 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
-                _localScale = p is null ? scale : Vector3.Scale(scale, Inverse(p.lossyScale));
+                localScale = p is null ? scale : Vector3.Scale(scale, Inverse(p.lossyScale));
             }
             if (gameObject.activeInHierarchy != wasActive) gameObject.Propagate(!wasActive);
         }
@@ -113,9 +103,9 @@ namespace UnityEngine
         internal void ReplaceWith(Transform t)
         {
             t._go = _go;
-            t._localPosition = _localPosition;
+            t.localPosition = localPosition;
             t._localRotation = _localRotation;
-            t._localScale = _localScale;
+            t.localScale = localScale;
             t._parent = _parent;
             t._children = _children;
             if (_parent is object) _parent._children[_parent._children.IndexOf(this)] = t;

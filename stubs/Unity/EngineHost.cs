@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -16,10 +17,9 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        private static readonly List<Object> PendingDestroy = new List<Object>();
+        internal static readonly List<Object> PendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> Messages = new Dictionary<(Type, string), MethodInfo>();
-        private static readonly List<(KeyCode key, int kind)> KeyQueue = new List<(KeyCode, int)>();
-        private static readonly HashSet<KeyCode> Taps = new HashSet<KeyCode>();
+        private static List<(KeyCode key, bool down)> _keys = new List<(KeyCode, bool)>(), _keysAfter = new List<(KeyCode, bool)>();
         private static Vector2 _scroll, _delta;
         private static LoopContext _context = new LoopContext();
         private static string _dataPath, _persistentDataPath;
@@ -28,29 +28,22 @@ namespace UnityEngine
         public static event Action Resetting;
         public static bool QuitRequested { get; internal set; }
 
-        public static string DataPath
-        {
-            get => Directory.CreateDirectory(_dataPath ?? Path.Combine(AppContext.BaseDirectory, "Data")).FullName;
-            set => _dataPath = value;
-        }
+        public static string DataPath { get => Folder(_dataPath, "Data"); set => _dataPath = value; }
+        public static string PersistentDataPath { get => Folder(_persistentDataPath, "PersistentData"); set => _persistentDataPath = value; }
 
-        public static string PersistentDataPath
-        {
-            get => Directory.CreateDirectory(_persistentDataPath ?? Path.Combine(AppContext.BaseDirectory, "PersistentData")).FullName;
-            set => _persistentDataPath = value;
-        }
+        private static string Folder(string path, string name) => Directory.CreateDirectory(path ?? Path.Combine(AppContext.BaseDirectory, name)).FullName;
 
         public static void Step(int frames = 1)
         {
             for (var i = 0; i < frames; i++)
             {
                 EnsureContext();
-                Time.frameCount++;
                 Time._time += FrameTime;
                 UpdateInput();
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && !mb._started) { mb._started = true; Send(mb, "Start"); }
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "Update");
                 Raise(Tick);
+                EventSystem.pointerOver = false;
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "LateUpdate");
                 RunCoroutines(false);
                 _context.Run();
@@ -76,12 +69,14 @@ namespace UnityEngine
             Behaviours.Clear();
             Coroutines.Clear();
             PendingDestroy.Clear();
-            KeyQueue.Clear();
-            foreach (var keys in new[] { Taps, Input.Held, Input.Down, Input.Up }) keys.Clear();
-            Input.Scroll = Input.Delta = _scroll = _delta = Vector2.zero;
+            _keys.Clear();
+            _keysAfter.Clear();
+            foreach (var keys in new[] { Input.Held, Input.Down, Input.Up }) keys.Clear();
+            Input.mouseScrollDelta = Input.Delta = _scroll = _delta = Vector2.zero;
             Input.mousePosition = Vector3.zero;
+            EventSystem.pointerOver = false;
+            _hovered = null;
             Time._time = 0;
-            Time.frameCount = 0;
             Screen.Reset();
             QualitySettings.vSyncCount = 1;
             PlayerPrefs.Unload();
@@ -91,12 +86,17 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
-        public static IEnumerable<GameObject> AllObjects() => Objects.Where(o => o).ToArray();
+        public static IEnumerable<GameObject> AllObjects() => Objects.ToArray();
         public static GameObject Find(string name) => Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
-        public static void PressKey(KeyCode key) => KeyQueue.Add((key, 0));
-        public static void HoldKey(KeyCode key) => KeyQueue.Add((key, 1));
-        public static void ReleaseKey(KeyCode key) => KeyQueue.Add((key, 2));
+        public static void PressKey(KeyCode key)
+        {
+            HoldKey(key);
+            _keysAfter.Add((key, false));
+        }
+
+        public static void HoldKey(KeyCode key) => _keys.Add((key, true));
+        public static void ReleaseKey(KeyCode key) => _keys.Add((key, false));
         public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
         public static void HoldMouseButton(int button) => HoldKey(KeyCode.Mouse0 + button);
         public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
@@ -108,17 +108,14 @@ namespace UnityEngine
         {
             Input.Down.Clear();
             Input.Up.Clear();
-            foreach (var key in Taps) if (Input.Held.Remove(key)) Input.Up.Add(key);
-            Taps.Clear();
-            foreach (var (key, kind) in KeyQueue)
+            foreach (var (key, down) in _keys)
             {
-                if (kind == 2) { if (Input.Held.Remove(key)) Input.Up.Add(key); continue; }
-                if (Input.Held.Add(key)) Input.Down.Add(key);
-                if (kind == 0) Taps.Add(key);
-                else Taps.Remove(key);
+                if (down && Input.Held.Add(key)) Input.Down.Add(key);
+                if (!down && Input.Held.Remove(key)) Input.Up.Add(key);
             }
-            KeyQueue.Clear();
-            Input.Scroll = _scroll;
+            _keys.Clear();
+            (_keys, _keysAfter) = (_keysAfter, _keys);
+            Input.mouseScrollDelta = _scroll;
             Input.Delta = _delta;
             _scroll = _delta = Vector2.zero;
         }
@@ -144,7 +141,7 @@ namespace UnityEngine
             if (!Messages.TryGetValue(key, out var method))
             {
                 for (var t = key.Item1; method == null && t != null; t = t.BaseType)
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+                    method = t.GetMethod(message, Object.Declared, null, System.Type.EmptyTypes, null);
                 Messages[key] = method;
             }
             if (method == null) return;
@@ -160,8 +157,9 @@ namespace UnityEngine
         {
             var co = new Coroutine { Owner = owner };
             co.Stack.Push(routine);
-            Coroutines.Add(co);
+            // Listed after its first step, so that waits resume in the order they were yielded.
             Advance(co);
+            Coroutines.Add(co);
             return co;
         }
 
@@ -181,9 +179,9 @@ namespace UnityEngine
                 }
                 catch (Exception e) { Debug.LogException(e); co.Done = true; return; }
                 if (top.Current is IEnumerator nested) { co.Stack.Push(nested); continue; }
+                // A later frame, and not before a WaitForSeconds has passed.
                 co.Wait = top.Current;
-                co.Frame = Time.frameCount;
-                if (co.Wait is WaitForSeconds w) co.ResumeAt = Time._time + w.Seconds;
+                co.ResumeAt = Time._time + Math.Max(co.Wait is WaitForSeconds w ? w.Seconds : 0, FrameTime) - 1e-6;
                 return;
             }
         }
@@ -194,46 +192,23 @@ namespace UnityEngine
             {
                 if (!co.Owner || !co.Owner.gameObject.activeInHierarchy) co.Done = true;
                 if (co.Done) continue;
-                var ready = endOfFrame
-                    ? co.Wait is WaitForEndOfFrame
-                    : co.Wait switch
-                    {
-                        WaitForEndOfFrame _ => false,
-                        WaitForSeconds _ => co.Frame < Time.frameCount && Time._time >= co.ResumeAt - 1e-6,
-                        Coroutine inner => inner.Done,
-                        _ => co.Frame < Time.frameCount
-                    };
-                if (ready) Advance(co);
+                if (co.Wait is WaitForEndOfFrame ? endOfFrame : !endOfFrame && Time._time >= co.ResumeAt) Advance(co);
             }
             Coroutines.RemoveAll(c => c.Done);
         }
 
-        internal static void QueueDestroy(Object o)
+        private static void DestroyNow(Object o)
         {
-            if (!PendingDestroy.Contains(o)) PendingDestroy.Add(o);
-        }
-
-        internal static void DestroyNow(Object o)
-        {
-            if (o is null || o._destroyed) return;
-            switch (o)
+            if (o._destroyed) return;
+            if (o is GameObject go)
             {
-                case GameObject go:
-                    go.transform.Attach(null);
-                    DestroyTree(go);
-                    break;
-                case Transform _:
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    break;
-                case Component c:
-                    if (c is MonoBehaviour mb) Retire(mb);
-                    c.gameObject._components.Remove(c);
-                    c._destroyed = true;
-                    break;
-                default:
-                    o._destroyed = true;
-                    break;
+                go.transform.Attach(null);
+                DestroyTree(go);
+                return;
             }
+            if (o is MonoBehaviour mb) Retire(mb);
+            if (o is Component c) c.gameObject._components.Remove(c);
+            o._destroyed = true;
         }
 
         private static void DestroyTree(GameObject go)
@@ -261,8 +236,6 @@ namespace UnityEngine
             private readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
             public override void Post(SendOrPostCallback d, object state) => _queue.Enqueue((d, state));
-            public override void Send(SendOrPostCallback d, object state) => d(state);
-            public override SynchronizationContext CreateCopy() => this;
 
             public void Run()
             {

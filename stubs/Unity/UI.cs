@@ -1,5 +1,4 @@
 // Stand-in for Unity UI (UnityEngine.Events, UnityEngine.EventSystems, UnityEngine.UI): events and controls that the host's pointer drives; nothing draws.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -11,8 +10,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveListener(UnityAction call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke() { foreach (var call in _calls.ToArray()) call(); }
     }
 
@@ -20,35 +17,26 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0) { foreach (var call in _calls.ToArray()) call(arg0); }
     }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public Vector2 position;
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsActive() => isActiveAndEnabled;
     }
 
     public class EventSystem : UIBehaviour
@@ -58,7 +46,6 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current => _current ? _current : (_current = new GameObject("EventSystem").AddComponent<EventSystem>());
 
-        protected virtual void OnEnable() => _current = this;
         public bool IsPointerOverGameObject() => pointerOver;
     }
 }
@@ -70,9 +57,8 @@ namespace UnityEngine.UI
 
     public class Graphic : UIBehaviour
     {
-        private Color _color = Color.white;
-        public virtual Color color { get => _color; set => _color = value; }
-        public virtual Material material { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Material material { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
     }
 
@@ -83,11 +69,10 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        private Graphic _targetGraphic;
+        private Image _image;
         public bool interactable = true;
-        public Graphic targetGraphic { get => _targetGraphic ? _targetGraphic : (_targetGraphic = GetComponent<Graphic>()); set => _targetGraphic = value; }
-        public Image image { get => targetGraphic as Image; set => _targetGraphic = value; }
-        public virtual bool IsInteractable() => interactable;
+        public Image image { get => _image ? _image : (_image = GetComponent<Graphic>() as Image); set => _image = value; }
+        public bool IsInteractable() => interactable;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -95,7 +80,7 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable()) onClick.Invoke();
         }
@@ -115,7 +100,7 @@ namespace UnityEngine.UI
             set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); }
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
@@ -147,16 +132,6 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public class ScrollEvent : UnityEvent<float> { }
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        private float _value;
-
-        public float value
-        {
-            get => _value;
-            set { var v = Mathf.Clamp01(value); if (_value == v) return; _value = v; onValueChanged.Invoke(v); }
-        }
-
-        internal override void OnCloned(Component source) => onValueChanged = new ScrollEvent();
+        public float value { get; set; }
     }
 }

@@ -14,17 +14,10 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
 
-        // No tags here: the camera named "MainCamera" / "Main Camera", else the first enabled one on an active object.
-        public static Camera main
-        {
-            get
-            {
-                var all = EngineHost.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToList();
-                return all.FirstOrDefault(c => c.name == "MainCamera" || c.name == "Main Camera") ?? all.FirstOrDefault();
-            }
-        }
+        public static Camera main =>
+            EngineHost.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).FirstOrDefault(c => c.enabled);
 
-        // An orthographic view over Screen.width x Screen.height, orthographicSize high from the centre.
+        // An orthographic view over the screen, orthographicSize high from the centre.
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             var t = transform;
@@ -39,39 +32,33 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider ? collider.transform : null;
+        public Transform transform => collider.transform;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) =>
             Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
 
-        // Nearest collider whose world bounds the ray meets; a ray starting on or inside bounds hits at distance 0.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        // The nearest collider bounds on the ray; a ray starting inside bounds hits at distance 0.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
-            if (ray.direction == Vector3.zero) return false;
             foreach (var c in Colliders(layerMask))
             {
-                if (!Slab(c.bounds, ray, out var distance) || distance > maxDistance) continue;
-                if (hitInfo.collider && distance >= hitInfo.distance) continue;
-                hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, distance = distance, collider = c };
+                if (!Slab(c.bounds, ray, out var distance) || distance > maxDistance || hitInfo.collider && distance == maxDistance) continue;
+                maxDistance = distance;
+                hitInfo = new RaycastHit { point = ray.origin + ray.direction * distance, collider = c };
             }
             return hitInfo.collider;
         }
 
-        // Sphere against each collider's world bounds; bounds that only touch the sphere do not overlap.
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers) =>
+        // Bounds that only touch the sphere or box do not overlap it.
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
             Colliders(layerMask).Where(c => (Vector3.Min(Vector3.Max(position, c.bounds.min), c.bounds.max) - position).sqrMagnitude < radius * radius).ToArray();
 
-        // The box's world AABB against each collider's bounds, strictly (touching is not overlapping).
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers)
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
             var box = WorldBounds.Enclose(WorldBounds.Corners(-halfExtents, halfExtents).Select(p => center + orientation * p));
             return Colliders(layerMask).Where(c =>
@@ -109,7 +96,6 @@ namespace UnityEngine
 
     internal static class WorldBounds
     {
-        // World AABB of a local box carried through the transform.
         internal static Bounds ToWorld(this Transform t, Bounds local) => Enclose(Corners(local.min, local.max).Select(t.TransformPoint));
 
         internal static IEnumerable<Vector3> Corners(Vector3 lo, Vector3 hi) =>
@@ -128,65 +114,47 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Bounds bounds => transform.ToWorld(LocalBounds);
-        internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
+        internal virtual Bounds LocalBounds => MeshBounds(this) ?? new Bounds(Vector3.zero, Vector3.zero);
         internal virtual bool HasShape => true;
 
-        internal static Mesh FilterMesh(Component c)
+        internal static Bounds? MeshBounds(Component c)
         {
             var filter = c.GetComponent<MeshFilter>();
-            return filter ? filter.sharedMesh : null;
+            return filter && filter.sharedMesh ? filter.sharedMesh.bounds : (Bounds?)null;
         }
     }
 
+    // Unset, the box fits the mesh beside it, else a unit box, as Unity's does.
     public class BoxCollider : Collider
     {
-        private bool _fitted;
-        private Vector3 _center, _size;
+        private Vector3? _center, _size;
 
-        public Vector3 center { get { Fit(); return _center; } set { Fit(); _center = value; } }
-        public Vector3 size { get { Fit(); return _size; } set { Fit(); _size = value; } }
-        internal override Bounds LocalBounds => new Bounds(center, size);
+        public Vector3 center { set => _center = value; }
+        public Vector3 size { set => _size = value; }
 
-        // As Unity does when the collider is added: it fits the mesh beside it, else a unit box.
-        private void Fit()
+        internal override Bounds LocalBounds
         {
-            if (_fitted) return;
-            _fitted = true;
-            var mesh = FilterMesh(this);
-            var b = mesh ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-            _center = b.center;
-            _size = b.size;
+            get
+            {
+                var fitted = MeshBounds(this) ?? new Bounds(Vector3.zero, Vector3.one);
+                return new Bounds(_center ?? fitted.center, _size ?? fitted.size);
+            }
         }
     }
 
     public enum MeshColliderCookingOptions { None = 0 }
 
+    // It takes the mesh of the MeshFilter beside it.
     public class MeshCollider : Collider
     {
-        private bool _meshSet;
-        private Mesh _mesh;
-
         public bool convex { get; set; }
         public MeshColliderCookingOptions cookingOptions { get; set; }
-
-        // Added beside a MeshFilter, it takes that mesh.
-        public Mesh sharedMesh
-        {
-            get
-            {
-                if (!_meshSet) { _meshSet = true; _mesh = FilterMesh(this); }
-                return _mesh;
-            }
-            set { _meshSet = true; _mesh = value; }
-        }
-
-        internal override Bounds LocalBounds => sharedMesh ? sharedMesh.bounds : base.LocalBounds;
-        internal override bool HasShape => sharedMesh;
+        internal override bool HasShape => MeshBounds(this).HasValue;
     }
 
     public class Rigidbody : Component
     {
-        public bool useGravity { get; set; } = true;
+        public bool useGravity { get; set; }
         public bool isKinematic { get; set; }
     }
 
@@ -194,14 +162,11 @@ namespace UnityEngine
 
     public partial class GameObject
     {
-        private static Mesh s_cube;
-        private static Material s_defaultMaterial;
-
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().sharedMesh = s_cube ??= new Mesh { name = "Cube", vertices = WorldBounds.Corners(Vector3.one * -0.5f, Vector3.one * 0.5f).ToArray() };
-            go.AddComponent<MeshRenderer>().sharedMaterial = s_defaultMaterial ??= new Material(Shader.Find("Standard")) { name = "Default-Material" };
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Cube", bounds = new Bounds(Vector3.zero, Vector3.one) };
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
             go.AddComponent<BoxCollider>();
             return go;
         }
@@ -216,12 +181,12 @@ namespace UnityEngine.Animations
         public float weight { get; set; }
     }
 
-    // Applied each frame in EngineHost.Tick (after Update): the object sits at source.position + source.rotation * offset, turned by the rotation offset.
+    // One source each, as the game uses; applied on EngineHost.Tick, after Update.
     public sealed class ParentConstraint : Behaviour
     {
         private static readonly List<ParentConstraint> Live = new List<ParentConstraint>();
-        private List<ConstraintSource> _sources = new List<ConstraintSource>();
-        private List<Vector3> _translationOffsets = new List<Vector3>(), _rotationOffsets = new List<Vector3>();
+        private ConstraintSource _source;
+        private Vector3 _translationOffset, _rotationOffset;
 
         static ParentConstraint() => EngineHost.Tick += ApplyAll;
 
@@ -233,45 +198,32 @@ namespace UnityEngine.Animations
 
         public int AddSource(ConstraintSource source)
         {
-            _sources.Add(source);
-            _translationOffsets.Add(Vector3.zero);
-            _rotationOffsets.Add(Vector3.zero);
-            return _sources.Count - 1;
+            _source = source;
+            return 0;
         }
 
-        public ConstraintSource GetSource(int index) => _sources[index];
-        public void SetTranslationOffset(int index, Vector3 value) => _translationOffsets[index] = value;
-        public void SetRotationOffset(int index, Vector3 value) => _rotationOffsets[index] = value;
+        public ConstraintSource GetSource(int index) => _source;
+        public void SetTranslationOffset(int index, Vector3 value) => _translationOffset = value;
+        public void SetRotationOffset(int index, Vector3 value) => _rotationOffset = value;
 
         private static void ApplyAll()
         {
             Live.RemoveAll(c => !c);
-            foreach (var c in Live.ToArray())
+            foreach (var c in Live)
                 if (c.enabled && c.constraintActive && c.gameObject.activeInHierarchy) c.Apply();
         }
 
         private void Apply()
         {
-            var position = Vector3.zero;
-            Quaternion? rotation = null;
-            float total = 0f;
-            for (var i = 0; i < _sources.Count; i++)
-            {
-                var source = _sources[i].sourceTransform;
-                var weight = _sources[i].weight;
-                if (!source || weight <= 0f) continue;
-                position += (source.position + source.rotation * _translationOffsets[i]) * weight;
-                rotation ??= source.rotation * Quaternion.Euler(_rotationOffsets[i]);
-                total += weight;
-            }
-            if (total <= 0f)
+            var source = _source.sourceTransform;
+            if (!source)
             {
                 transform.localPosition = translationAtRest;
                 transform.localEulerAngles = rotationAtRest;
                 return;
             }
-            transform.position = position / total;
-            transform.rotation = rotation.Value;
+            transform.position = source.position + source.rotation * _translationOffset;
+            transform.rotation = source.rotation * Quaternion.Euler(_rotationOffset);
         }
     }
 }
@@ -289,14 +241,13 @@ namespace UnityEngine.AddressableAssets
         // Completes on a later frame with an active clone, as Addressables' loading does.
         public AsyncOperationHandle<GameObject> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null)
         {
-            var operation = new Operation<GameObject>();
+            var handle = new AsyncOperationHandle<GameObject>();
             EngineHost.Later(() =>
             {
                 GameObject clone = null;
                 Exception error = null;
                 try
                 {
-                    if (!_prefab) throw new InvalidOperationException("AssetReference has no prefab.");
                     clone = Object.Instantiate(_prefab, position, rotation, parent);
                     clone.SetActive(true);
                 }
@@ -304,9 +255,9 @@ namespace UnityEngine.AddressableAssets
                 {
                     error = e;
                 }
-                operation.Complete(clone, error);
+                handle.Complete(clone, error);
             });
-            return new AsyncOperationHandle<GameObject>(operation);
+            return handle;
         }
     }
 }
@@ -315,46 +266,23 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public enum AsyncOperationStatus { None, Succeeded, Failed }
 
-    internal sealed class Operation<T>
+    // Unity's is a struct; callers subscribe to Completed before it completes.
+    public sealed class AsyncOperationHandle<TObject>
     {
-        internal readonly TaskCompletionSource<T> Source = new TaskCompletionSource<T>();
-        internal AsyncOperationStatus Status;
-        internal T Result;
-        internal Action<AsyncOperationHandle<T>> Completed;
+        private readonly TaskCompletionSource<TObject> _source = new TaskCompletionSource<TObject>();
 
-        internal void Complete(T result, Exception error)
+        public AsyncOperationStatus Status { get; private set; }
+        public TObject Result { get; private set; }
+        public Task<TObject> Task => _source.Task;
+        public event Action<AsyncOperationHandle<TObject>> Completed;
+
+        internal void Complete(TObject result, Exception error)
         {
             Result = result;
             Status = error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             if (error != null) Debug.LogException(error);
-            var handlers = Completed;
-            Completed = null;
-            try { handlers?.Invoke(new AsyncOperationHandle<T>(this)); }
-            finally { Source.TrySetResult(result); }
-        }
-    }
-
-    public struct AsyncOperationHandle<TObject>
-    {
-        private readonly Operation<TObject> _operation;
-
-        internal AsyncOperationHandle(Operation<TObject> operation) => _operation = operation;
-
-        public bool IsDone => _operation.Status != AsyncOperationStatus.None;
-        public AsyncOperationStatus Status => _operation.Status;
-        public TObject Result => _operation.Result;
-        public Task<TObject> Task => _operation.Source.Task;
-
-        // Subscribing after completion calls back on the next frame, as Unity does.
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add
-            {
-                if (!IsDone) { _operation.Completed += value; return; }
-                var handle = this;
-                EngineHost.Later(() => value(handle));
-            }
-            remove => _operation.Completed -= value;
+            Completed?.Invoke(this);
+            _source.TrySetResult(result);
         }
     }
 }

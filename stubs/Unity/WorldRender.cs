@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's rendering, animation and sound: renderers, meshes, materials, shaders, textures (files via StbImageSharp/StbImageWriteSharp), sprites, canvases, an Animator, audio (nothing renders or animates; the screen reads back blank; a played clip prints its name).
+// Stand-in for the Unity engine's rendering, animation and sound: renderers, meshes, materials, shaders, textures (files via StbImageSharp/StbImageWriteSharp), sprites, canvases, an Animator, audio (nothing renders, animates or sounds).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,13 +12,13 @@ namespace UnityEngine
         [NonSerialized] private HashSet<Material> _instances = new HashSet<Material>();
 
         public bool enabled { get; set; } = true;
-        public uint renderingLayerMask { get; set; } = 1;
-        public Bounds bounds => transform.ToWorld(Collider.FilterMesh(this) is Mesh mesh && mesh ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one));
+        public uint renderingLayerMask { get; set; }
+        public Bounds bounds => transform.ToWorld(Collider.MeshBounds(this) ?? new Bounds(Vector3.zero, Vector3.one));
 
         public Material[] sharedMaterials
         {
             get => (Material[])_materials.Clone();
-            set => _materials = value == null ? Array.Empty<Material>() : (Material[])value.Clone();
+            set => _materials = (Material[])value.Clone();
         }
 
         public Material sharedMaterial
@@ -56,11 +56,7 @@ namespace UnityEngine
             _materials[0] = value;
         }
 
-        internal override void OnCloned(Component source)
-        {
-            _materials = (Material[])((Renderer)source)._materials.Clone();
-            _instances = new HashSet<Material>();
-        }
+        internal override void OnCloned(Component source) => _instances = new HashSet<Material>();
     }
 
     public class MeshRenderer : Renderer { }
@@ -72,133 +68,86 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        private Vector3[] _vertices = Array.Empty<Vector3>();
-
         public Bounds bounds { get; set; }
-
-        // Setting vertices recalculates the bounds, as in Unity.
-        public Vector3[] vertices
-        {
-            get => (Vector3[])_vertices.Clone();
-            set
-            {
-                _vertices = (Vector3[])value.Clone();
-                bounds = _vertices.Length == 0 ? default : WorldBounds.Enclose(_vertices);
-            }
-        }
+        public Vector3[] vertices { set => bounds = value.Length == 0 ? default : WorldBounds.Enclose(value); }
     }
 
     public class Shader : Object
     {
         private static readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
-        private static readonly Dictionary<string, Shader> Shaders = new Dictionary<string, Shader>();
 
-        public static Shader Find(string name)
-        {
-            if (!Shaders.TryGetValue(name, out var shader) || !shader) Shaders[name] = shader = new Shader { name = name };
-            return shader;
-        }
+        public static Shader Find(string name) => new Shader { name = name };
 
         public static int PropertyToID(string name)
         {
-            lock (Ids)
-            {
-                if (!Ids.TryGetValue(name, out var id)) Ids[name] = id = Ids.Count + 1;
-                return id;
-            }
+            if (!Ids.TryGetValue(name, out var id)) Ids[name] = id = Ids.Count + 1;
+            return id;
         }
     }
 
     public class Material : Object
     {
-        private static readonly int BaseColor = Shader.PropertyToID("_BaseColor");
-        private struct Property { public int Id; public char Kind; public object Value; }
+        private Dictionary<int, Vector4> _vectors = new Dictionary<int, Vector4>();
+        private HashSet<string> _keywords = new HashSet<string>();
 
-        // Lists (not dictionaries) so that Instantiate(material) copies them.
-        private List<Property> _properties = new List<Property>();
-        private List<string> _keywords = new List<string>();
-
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) => this.shader = shader;
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
-            _properties = new List<Property>(source._properties);
-            _keywords = new List<string>(source._keywords);
+            color = source.color;
+            _vectors = new Dictionary<int, Vector4>(source._vectors);
+            _keywords = new HashSet<string>(source._keywords);
         }
 
-        public Color color { get => GetColor(BaseColor); set => SetColor(BaseColor, value); }
+        public Color color { get; set; } = Color.white;
 
         public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
-        public void EnableKeyword(string keyword) { if (!_keywords.Contains(keyword)) _keywords.Add(keyword); }
+        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
 
-        public void SetColor(int nameID, Color value) => Set(nameID, 'c', value);
-        public Color GetColor(int nameID) => Get(nameID, 'c', nameID == BaseColor ? Color.white : Color.black);
-        public void SetTexture(int nameID, Texture value) => Set(nameID, 't', value);
-        public void SetTextureScale(int nameID, Vector2 value) => Set(nameID, 's', value);
-        public void SetVector(int nameID, Vector4 value) => Set(nameID, 'v', value);
-        public Vector4 GetVector(int nameID) => Get(nameID, 'v', default(Vector4));
-
-        private void Set(int id, char kind, object value)
-        {
-            _properties.RemoveAll(p => p.Id == id && p.Kind == kind);
-            _properties.Add(new Property { Id = id, Kind = kind, Value = value });
-        }
-
-        private T Get<T>(int id, char kind, T fallback)
-        {
-            foreach (var p in _properties) if (p.Id == id && p.Kind == kind) return (T)p.Value;
-            return fallback;
-        }
+        // Nothing renders: only vector properties are kept, to be read back.
+        public void SetColor(int nameID, Color value) { }
+        public void SetTexture(int nameID, Texture2D value) { }
+        public void SetTextureScale(int nameID, Vector2 value) { }
+        public void SetVector(int nameID, Vector4 value) => _vectors[nameID] = value;
+        public Vector4 GetVector(int nameID) => _vectors.TryGetValue(nameID, out var value) ? value : default;
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public enum TextureFormat { ARGB32 = 5 }
 
     // Pixels are kept as RGBA bytes, bottom row first, as Unity keeps them.
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         private byte[] _rgba;
 
-        public Texture2D(int width, int height) => Resize(width, height);
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
-
-        private void Resize(int w, int h)
+        public Texture2D(int width, int height)
         {
-            width = w;
-            height = h;
-            _rgba = new byte[w * h * 4];
+            this.width = width;
+            this.height = height;
+            _rgba = new byte[width * height * 4];
         }
 
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
-        // Nothing renders: the screen reads back opaque black.
+        public int width { get; private set; }
+        public int height { get; private set; }
+
+        public void Apply() { }
+
+        // Nothing renders: the screen reads back opaque black (the game reads it whole).
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            for (var y = Math.Max(destY, 0); y < Math.Min(destY + (int)source.height, height); y++)
-            for (var x = Math.Max(destX, 0); x < Math.Min(destX + (int)source.width, width); x++)
-            {
-                var i = (y * width + x) * 4;
-                _rgba[i] = _rgba[i + 1] = _rgba[i + 2] = 0;
-                _rgba[i + 3] = 255;
-            }
+            for (var i = 0; i < _rgba.Length; i++) _rgba[i] = (byte)(i % 4 == 3 ? 255 : 0);
         }
 
         public bool LoadImage(byte[] data)
         {
             StbImageSharp.ImageResult image;
             try { image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
-            catch (Exception) { return false; }
-            Resize(image.Width, image.Height);
+            catch { return false; }
+            width = image.Width;
+            height = image.Height;
             _rgba = Flip(image.Data, width, height);
             return true;
         }
@@ -222,8 +171,7 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, name = texture ? texture.name : "" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Canvas : Behaviour { }
@@ -233,10 +181,8 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
     }
 
-    // Lights nothing; only its enabled state is kept.
     public class Light : Behaviour { }
 
-    // No animation plays.
     public class Animator : Behaviour
     {
         public static int StringToHash(string name) => Shader.PropertyToID(name);
@@ -245,19 +191,15 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        // A silent placeholder clip; the game's sounds are known by name only.
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name };
     }
 
-    // No sound device: playing prints the clip's name.
     public class AudioSource : Behaviour
     {
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        public void PlayOneShot(AudioClip clip)
         {
-            if (!clip) Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-            else if (!isActiveAndEnabled) Debug.LogWarning("Can not play a disabled audio source");
-            else Console.WriteLine("[sound] " + clip.name);
+            if (isActiveAndEnabled) Console.WriteLine("[sound] " + clip.name);
         }
     }
 }

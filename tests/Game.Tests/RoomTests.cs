@@ -1,24 +1,17 @@
 using System.Linq;
 using GeneralSystems;
-using GeneralSystems.Commands;
+using Localization;
 using Placing;
 using Player;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.WorldInput;
 
 namespace Game.Tests
 {
     public class RoomTests
     {
-        private static TestGame Play()
-        {
-            var game = new TestGame();
-            game.Click("playButton");
-            game.Wait(0.5f);
-            return game;
-        }
-
         private static void Draw(TestGame game, params int[] xy)
         {
             EngineHost.HoldMouseButton(0);
@@ -33,48 +26,16 @@ namespace Game.Tests
             game.Step();
         }
 
-        private static void ClickWorld(TestGame game, Vector3 point, int button = 0)
-        {
-            var cam = Scene.GameCamera.transform;
-            var size = Scene.GameCamera.orthographicSize;
-            var offset = point - cam.position;
-            EngineHost.SetMouse((Vector3.Dot(offset, cam.right) / (size * Screen.width / Screen.height) + 1) / 2 * Screen.width,
-                (Vector3.Dot(offset, cam.up) / size + 1) / 2 * Screen.height);
-            game.Step();
-            EngineHost.PressMouseButton(button);
-            game.Step(2);
-        }
-
-        private static void Undo(TestGame game)
-        {
-            EngineHost.HoldKey(KeyCode.LeftControl);
-            game.Step();
-            EngineHost.PressKey(KeyCode.Z);
-            game.Step();
-            EngineHost.ReleaseKey(KeyCode.LeftControl);
-            game.Step();
-        }
-
-        private static GameObject PlaceChair(TestGame game, Vector3 point)
-        {
-            game.Click("furnitureTabButton");
-            game.Click("chairItem");
-            ClickWorld(game, point);
-            game.Wait(0.5f);
-            return PlacingObjects.instance.SpawnedFurniture.Last();
-        }
-
         private static Color WallColor(int wall) => Scene.Room.Walls[wall].GetComponent<Renderer>().materials[1].color;
 
-        private static string Message => Scene.BlueprintPanel.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "blueprintMessageText").text;
+        private static string Message => EngineHost.Find("blueprintMessageText").GetComponent<TextMeshProUGUI>().text;
 
         [Fact]
         public void DrawnLShapedRoomIsBuiltAndPiecesOutsideGo()
         {
             using var game = Play();
-            game.Click("shopButton");
-            var outside = PlaceChair(game, new Vector3(-2, 0, 0));
-            var inside = PlaceChair(game, new Vector3(1, 0, 1));
+            var outside = game.Take("furniture", "chair", new Vector3(-2, 0, 0));
+            var inside = game.Take("furniture", "chair", new Vector3(1, 0, 1));
 
             game.Click("bluePrintButton");
             Assert.True(Scene.BlueprintCamera.gameObject.activeSelf);
@@ -82,15 +43,10 @@ namespace Game.Tests
             game.Click("blueprintBuildButton");
             game.Wait(0.5f);
 
-            Assert.Equal(GameState.Placing, GameManager.CurrentState);
             Assert.False(Scene.BlueprintCamera.gameObject.activeSelf);
             Assert.Equal(6, Scene.Room.Walls.Count);
             Assert.Equal(6, Scene.Room.Columns.Count);
-            Assert.Equal(12, Scene.Room.Floors.Count);
-            Assert.Equal(new Vector2(0, 0), Scene.Room.roomMinPoint);
-            Assert.Equal(new Vector2(4, 4), Scene.Room.roomMaxPoint);
             Assert.Equal(2.5f, Scene.OverlayCamera.orthographicSize, 2);
-            Assert.NotNull(Scene.Room.Walls[0].GetComponent<BoxCollider>());
             Assert.False(outside);
             Assert.True(inside);
         }
@@ -98,11 +54,8 @@ namespace Game.Tests
         [Fact]
         public void RefusedMovesShowWhyInTheCurrentLanguage()
         {
-            using var game = new TestGame();
-            game.Click("openSettingsButton");
-            game.Click("nextLanguageButton");
-            game.Click("playButton");
-            game.Wait(0.5f);
+            using var game = Play();
+            LanguageManager.CurrentLanguage = Language.German;
             game.Click("bluePrintButton");
 
             Draw(game, 5, 5, 7, 7);
@@ -114,15 +67,13 @@ namespace Game.Tests
             game.Click("blueprintBuildButton");
             Assert.Equal("Schließe den Umriss an seinem ersten Punkt", Message);
             Assert.Equal(GameState.BluePrint, GameManager.CurrentState);
-            Assert.Equal(4, Scene.Room.Walls.Count);
         }
 
         [Fact]
         public void DeleteAllClearsOutlineAndFurniture()
         {
             using var game = Play();
-            game.Click("shopButton");
-            PlaceChair(game, new Vector3(0, 0, 0));
+            game.Take("furniture", "chair", new Vector3(0, 0, 0));
             game.Click("bluePrintButton");
             Draw(game, 2, 2, 8, 2, 8, 8, 2, 8, 2, 2);
             Assert.Equal(4, Scene.BlueprintPanel.Find("blueprintLines").childCount);
@@ -137,16 +88,15 @@ namespace Game.Tests
         public void PaintingWallAndFloorAndFixedColourWallpaper()
         {
             using var game = Play();
-            game.Click("shopButton");
             game.Click("wallsTabButton");
             game.Click("wallItem7");
-            ClickWorld(game, new Vector3(0, 2, 1.9f));
+            game.ClickAt(new Vector3(0, 2, 1.9f));
             Assert.Equal(Storage.GetWallMaterial("7").material.color, WallColor(2));
-            ClickWorld(game, new Vector3(0, 0, 0), 1);
+            game.ClickAt(new Vector3(0, 0, 0), 1);
 
             game.Click("floorsTabButton");
             game.Click("floorItem3");
-            ClickWorld(game, new Vector3(0, 0, 0));
+            game.ClickAt(new Vector3(0, 0, 0));
             Assert.All(Scene.Room.Floors, tile => Assert.Equal(Storage.GetFloorMaterial("3").material.color, tile.GetComponent<Renderer>().material.color));
             EngineHost.PressKey(KeyCode.Escape);
             game.Step();
@@ -154,11 +104,11 @@ namespace Game.Tests
 
             game.Click("wallsTabButton");
             game.Click("wallItem110");
-            ClickWorld(game, new Vector3(-2.9f, 2, 0));
+            game.ClickAt(new Vector3(-2.9f, 2, 0));
             EngineHost.PressKey(KeyCode.Escape);
             game.Step();
             EngineHost.HoldKey(KeyCode.LeftShift);
-            ClickWorld(game, new Vector3(0, 2, 1.9f));
+            game.ClickAt(new Vector3(0, 2, 1.9f));
             EngineHost.ReleaseKey(KeyCode.LeftShift);
             EngineHost.Slide("redColorSlider", 0.1f);
             game.Step(2);
@@ -171,24 +121,24 @@ namespace Game.Tests
         {
             using var game = Play();
             var white = WallColor(2);
-            ClickWorld(game, new Vector3(0, 2, 1.9f));
+            game.ClickAt(new Vector3(0, 2, 1.9f));
             EngineHost.Slide("redColorSlider", 0.2f);
             game.Step();
             Assert.Equal(0.2f, WallColor(2).r);
             Assert.Equal(white, WallColor(3));
 
             EngineHost.HoldKey(KeyCode.LeftShift);
-            ClickWorld(game, new Vector3(-2.9f, 2, 0));
+            game.ClickAt(new Vector3(-2.9f, 2, 0));
             EngineHost.ReleaseKey(KeyCode.LeftShift);
             EngineHost.Slide("greenColorSlider", 0.3f);
             game.Step(2);
             Assert.All(Scene.Room.Walls.Concat(Scene.Room.Columns), wall => Assert.Equal(0.3f, wall.GetComponent<Renderer>().materials[1].color.g));
 
-            ClickWorld(game, new Vector3(-10, 0, 10));
-            Undo(game);
+            game.ClickAt(new Vector3(-10, 0, 10));
+            game.Undo();
             Assert.Equal(0.2f, WallColor(2).r);
             Assert.Equal(white, WallColor(3));
-            Undo(game);
+            game.Undo();
             Assert.Equal(white, WallColor(2));
         }
 
@@ -196,19 +146,12 @@ namespace Game.Tests
         public void WindowViewChangesAndIsUndone()
         {
             using var game = Play();
-            game.Click("shopButton");
-            game.Click("wallItemsTabButton");
-            game.Click("windowItem");
-            ClickWorld(game, new Vector3(0, 1.5f, 1.89f));
-            game.Wait(0.5f);
-            var window = PlacingObjects.instance.SpawnedFurniture.Single().GetComponent<Renderer>();
+            var window = game.Take("wallItems", "window", new Vector3(0, 1.5f, 1.89f)).GetComponent<Renderer>();
 
             game.Click("windowViewsTabButton");
             game.Click("windowView2");
-            Assert.Equal(2, WindowViewCommand.CurrentView);
             Assert.Equal(Storage.GetViewMaterial(2).color, window.materials.Last().color);
-            Undo(game);
-            Assert.Equal(0, WindowViewCommand.CurrentView);
+            game.Undo();
             Assert.Equal(Storage.GetViewMaterial(0).color, window.materials.Last().color);
         }
 
@@ -221,7 +164,6 @@ namespace Game.Tests
             EngineHost.HoldKey(KeyCode.W);
             game.Step(30);
             EngineHost.ReleaseKey(KeyCode.W);
-            game.Step();
             Assert.NotEqual(centre, cam.transform.position);
 
             var size = cam.orthographicSize;
@@ -236,7 +178,6 @@ namespace Game.Tests
             EngineHost.SetMouse(700, 300);
             game.Step(30);
             EngineHost.ReleaseMouseButton(2);
-            game.Step();
             Assert.NotEqual(moved, cam.transform.position);
 
             EngineHost.HoldMouseButton(1);

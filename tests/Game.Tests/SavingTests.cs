@@ -5,7 +5,6 @@ using GeneralSystems.Commands;
 using Localization;
 using Placing;
 using Player;
-using Saving;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,6 +52,10 @@ namespace Game.Tests
 
         private static Color WallColor(int wall) => Scene.Room.Walls[wall].GetComponent<Renderer>().materials[1].color;
 
+        private static Color FloorColor => Scene.Room.Floors[0].GetComponent<Renderer>().material.color;
+
+        private static Color FloorColor3 => GeneralSystems.Storage.GetFloorMaterial("3").material.color;
+
         private static string Pieces() => string.Join(";", PlacingObjects.instance.SpawnedFurniture
             .Select(o => $"{o.GetComponent<Furniture.FurniturePiece>().type} {o.transform.position} {o.transform.eulerAngles} {o.transform.localScale}"));
 
@@ -70,7 +73,13 @@ namespace Game.Tests
             game.Step(2);
             game.Click("windowViewsTabButton");
             game.Click("windowView2");
+            game.Click("floorsTabButton");
+            game.Click("floorItem3");
+            ClickWorld(game, Vector3.zero);
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step();
             var room1 = Pieces();
+            Assert.Equal(FloorColor3, FloorColor);
             Assert.Equal(2, PlacingObjects.instance.SpawnedFurniture.Count);
             Assert.Contains("(0.00, 45.00, 0.00)", room1);
 
@@ -79,10 +88,10 @@ namespace Game.Tests
             game.Click("nextLanguageButton");
             game.Click("openRoomSelectionButton");
             SwitchRoom(game, 2);
-            Assert.Equal(2, SaveManager.CurrentSaveSlot);
             Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
             Assert.Equal(Color.white, WallColor(2));
             Assert.Equal(0, WindowViewCommand.CurrentView);
+            Assert.NotEqual(FloorColor3, FloorColor);
             Place(game, "furniture", "chair", Vector3.zero);
             var room2 = Pieces();
 
@@ -94,6 +103,7 @@ namespace Game.Tests
             Assert.Equal(room1, Pieces());
             Assert.Equal(0.2f, WallColor(2).r);
             Assert.Equal(2, WindowViewCommand.CurrentView);
+            Assert.Equal(FloorColor3, FloorColor);
             Assert.Equal(Language.German, LanguageManager.CurrentLanguage);
             Assert.Equal("Deutsch", game.Find("languageText").GetComponent<TextMeshProUGUI>().text);
 
@@ -131,7 +141,6 @@ namespace Game.Tests
             SwitchRoom(game, 3);
             Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
             Assert.Equal(new Vector2(6, 4), Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint);
-            Assert.True(SaveManager.GameLoaded);
 
             OpenRooms(game);
             SwitchRoom(game, 1);

@@ -80,7 +80,7 @@ namespace Game.Tests
                 EngineHost.Type("twitterTweetInput", "My new room");
                 game.Click("twitterPostTweetButton");
                 game.Wait(0.5f);
-                Assert.Equal("Tweet posted", Message(game));
+                Assert.Equal("Tweet gepostet", Message(game));
                 Assert.False(Active(game, "twitterTweetPanel"));
                 Assert.Contains("tweet by player1: My new room", output.ToString());
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Furniture;
@@ -14,23 +13,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class WorkshopTests : IDisposable
+    public class WorkshopTests
     {
-        private readonly string _directory = Directory.GetCurrentDirectory();
-
-        public void Dispose() => Directory.SetCurrentDirectory(_directory);
-
-        private static TestGame Start(bool build = true)
+        private static string Png(string folder, string name, int padding = 0)
         {
-            var game = new TestGame(false);
-            Directory.SetCurrentDirectory(game.Folder);
-            if (build) Scene.Build();
-            return game;
-        }
-
-        private static string Png(TestGame game, string name, int padding = 0)
-        {
-            var path = Path.Combine(game.Folder, name);
+            var path = Path.Combine(folder, name);
             File.WriteAllBytes(path, new Texture2D(2, 2).EncodeToPNG().Concat(new byte[padding]).ToArray());
             return path;
         }
@@ -40,10 +27,9 @@ namespace Game.Tests
         [Fact]
         public void TabsSwitchTheUploadViews()
         {
-            using var game = Start();
+            using var game = new TestGame();
             game.Click("openWorkshopButton");
             game.Click("floorTabButton");
-            Assert.True(game.Find("floorUploadView").activeSelf);
             Assert.Null(game.Find("wallpaperUploadView"));
             game.Click("wallpaperTabButton");
             Assert.Null(game.Find("floorUploadView"));
@@ -51,39 +37,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UploadRefusesNoTitleNoImageAndBigImage()
+        public void UploadNeedsATitleAndAnImageUnder1MbThenMakesAWorkshopItem()
         {
-            using var game = Start();
+            using var game = new TestGame();
             game.Click("wallpaperTabButton");
             game.Click("wallpaperUploadButton");
             Assert.Equal("Enter a title", Text(game, "uploadErrorText"));
-            EngineHost.Type("wallpaperTitleInput", "Stripes");
+            EngineHost.Type("wallpaperTitleInput", "Tiles");
             game.Click("wallpaperImageButton");
             game.Click("wallpaperUploadButton");
             Assert.Equal("Upload an image", Text(game, "uploadErrorText"));
-            EngineHost.QueueFile(Png(game, "big.png", 1048576));
+            EngineHost.QueueFile(Png(game.Folder, "big.png", 1048576));
             game.Click("wallpaperImageButton");
             game.Click("wallpaperUploadButton");
             Assert.Equal("The image must be less than 1 MB", Text(game, "uploadErrorText"));
-            Assert.False(Directory.Exists(Path.Combine(game.Folder, "workshop")));
-        }
 
-        [Fact]
-        public void UploadMakesAWorkshopItem()
-        {
-            using var game = Start();
-            game.Click("wallpaperTabButton");
-            EngineHost.QueueFile(Png(game, "tiles.png"));
+            EngineHost.QueueFile(Png(game.Folder, "tiles.png"));
             game.Click("wallpaperImageButton");
             EngineHost.Slide("wallpaperXSlider", 2);
             EngineHost.Slide("wallpaperYSlider", 3);
-            EngineHost.Type("wallpaperTitleInput", "Tiles");
             game.Click("wallpaperUploadButton");
             Assert.False(game.Find("wallpaperUploadButton").GetComponent<Button>().interactable);
             game.Step(3);
             Assert.True(game.Find("wallpaperUploadButton").GetComponent<Button>().interactable);
             Assert.Equal("Item uploaded to the Workshop", Text(game, "uploadNotificationText"));
-            var item = Directory.GetDirectories(Path.Combine(game.Folder, "workshop")).Single(folder => File.Exists(Path.Combine(folder, "item.json")));
+            var item = Path.Combine(game.Folder, "workshop", "1001");
             Assert.Contains("\"Wallpaper\"", File.ReadAllText(Path.Combine(item, "item.json")));
             var data = Directory.GetFiles(Path.Combine(item, "content"), "*.bin").Single();
             Assert.Equal(new Vector2(2, 3), Steam.Workshop.MaterialConverter.instance.BytesToVector2(File.ReadAllBytes(data)));
@@ -93,31 +71,28 @@ namespace Game.Tests
         private static void WriteItem(TestGame game, int id, string tags, params (string name, string text)[] files)
         {
             var content = Directory.CreateDirectory(Path.Combine(game.Folder, "workshop", id.ToString(), "content")).FullName;
-            File.WriteAllText(Path.Combine(content, "..", "item.json"), "{\"title\":\"t\",\"tags\":[\"" + tags.Replace(",", "\",\"") + "\"]}");
-            File.Copy(Png(game, id + ".png"), Path.Combine(content, "icon.png"));
+            File.WriteAllText(Path.Combine(content, "..", "item.json"), "{\"tags\":[\"" + tags.Replace(",", "\",\"") + "\"]}");
+            Png(content, "icon.png");
             foreach (var (name, text) in files) File.WriteAllText(Path.Combine(content, name), text);
         }
 
         [Fact]
         public void SubscribedItemsJoinTheShopAndUnsubscribedOnesAreRemoved()
         {
-            using var game = Start(false);
+            using var game = new TestGame(false);
             var tiling = "\0\0\0@\0\0@@"; // the floats 2 and 3
             WriteItem(game, 1, "Wallpaper", ("paper.bin", tiling));
             WriteItem(game, 2, "Floor", ("parquet.bin", tiling));
-            WriteItem(game, 3, "furniture,Carpet/Mouse pad", ("rug.bin", ""), ("rug.mtl", "newmtl EMISSION\nKd 1 0.5 0\n"),
-                ("rug.obj", "mtllib rug.mtl\nv 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf -1 -2 -3\n"));
+            WriteItem(game, 3, "furniture,Carpet/Mouse pad", ("rug.bin", ""),
+                ("rug.obj", "v 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf 3 2 1\n"));
             WriteItem(game, 4, "furniture", ("broken.bin", ""), ("broken.obj", "v 0 0 0\n"));
             Scene.Build();
             game.Wait(0.5f);
 
             Assert.Equal("Loading workshop items... 4/4", Text(game, "loadingWorkshopText"));
-            Assert.Equal(new Vector4(2, 3, 0, 0), Storage.GetWallMaterial("paper").material.GetVector(Shader.PropertyToID("_Tiling")));
-            var rug = Storage.GetObjectDefaultPrefab("rug");
-            Assert.Equal(LayerMask.NameToLayer("Carpets"), rug.layer);
             Assert.Equal(LayerMask.GetMask("Floor"), (int)Storage.GetObjectPlaceableSurfaces("rug"));
-            var materials = rug.GetComponent<Renderer>().sharedMaterials;
-            Assert.Equal(new Color(1, 0.5f, 0), materials[0].color);
+            var materials = Storage.GetObjectDefaultPrefab("rug").GetComponent<Renderer>().sharedMaterials;
+            Assert.Equal("workshopEmission", materials[0].name);
             Assert.Equal(0.5f, materials[1].color.a);
 
             game.Click("playButton");

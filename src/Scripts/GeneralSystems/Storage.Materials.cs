@@ -12,7 +12,7 @@ namespace GeneralSystems
         private static readonly Sprite _materialIcon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
         private static readonly Dictionary<string, WallMaterialsData> _wallMaterials = _materials.walls.Select(CreateWallMaterial).ToDictionary(data => data.materialID);
         private static readonly Dictionary<string, FloorMaterialsData> _floorMaterials = _materials.floors.Select(CreateFloorMaterial).ToDictionary(data => data.materialID);
-        private static readonly Material[] _views = _materials.views.Select(CreateMaterial).ToArray();
+        private static readonly Material[] _views = _materials.views.Select((color, id) => CreateMaterial(color, id.ToString())).ToArray();
 
         [Serializable]
         private class MaterialsFile
@@ -41,7 +41,7 @@ namespace GeneralSystems
         {
             var data = ScriptableObject.CreateInstance<WallMaterialsData>();
             data.materialID = (index + 1).ToString();
-            data.material = CreateMaterial(color);
+            data.material = CreateMaterial(color, data.materialID);
             data.materialIcon = _materialIcon;
             data.canChangeColor = !_materials.fixedColorWalls.Contains(data.materialID);
             return data;
@@ -51,15 +51,15 @@ namespace GeneralSystems
         {
             var data = ScriptableObject.CreateInstance<FloorMaterialsData>();
             data.materialID = (index + 1).ToString();
-            data.material = CreateMaterial(color);
+            data.material = CreateMaterial(color, data.materialID);
             data.materialIcon = _materialIcon;
             return data;
         }
 
-        private static Material CreateMaterial(string hexColor)
+        private static Material CreateMaterial(string hexColor, string id)
         {
             int rgb = Convert.ToInt32(hexColor, 16);
-            return new Material(Shader.Find("Standard")) { color = new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f) };
+            return new Material(Shader.Find("Standard")) { name = id, color = new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f) };
         }
     }
 }
