@@ -58,10 +58,7 @@ namespace UnityEngine
             map[source] = go;
             foreach (var c in source._components)
             {
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
-                copy._go = go;
-                go._components.Add(copy);
-                map[c] = copy;
+                var copy = map[c] = go.Create(c.GetType());
                 if (copy is Transform t) go._transform = t;
             }
             foreach (var child in source.transform._children) CloneTree(child.gameObject, map).transform.Attach(go.transform);
@@ -105,9 +102,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            _transform = new Transform();
-            _transform._go = this;
-            _components.Add(_transform);
+            _transform = (Transform)Create(typeof(Transform));
             EngineHost.EnsureContext();
             EngineHost.Objects.Add(this);
             foreach (var type in components) AddComponent(type);
@@ -157,14 +152,20 @@ namespace UnityEngine
                 return _transform;
             }
             EngineHost.EnsureContext();
-            var c = (Component)Activator.CreateInstance(type, true);
-            c._go = this;
-            _components.Add(c);
+            var c = Create(type);
             if (c is MonoBehaviour mb)
             {
                 EngineHost.Behaviours.Add(mb);
                 if (activeInHierarchy) mb.Activate();
             }
+            return c;
+        }
+
+        internal Component Create(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            c._go = this;
+            _components.Add(c);
             return c;
         }
 

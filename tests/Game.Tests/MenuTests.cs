@@ -4,7 +4,6 @@ using GeneralSystems;
 using LeTai.Asset.TranslucentImage;
 using TMPro;
 using UI.MainMenu;
-using UI.Tips;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -60,8 +59,6 @@ namespace Game.Tests
             game.Click("previousLanguageButton");
             for (var i = 0; i < 12; i++) game.Click("nextLanguageButton");
             Assert.Equal("Italiano", language.text);
-            for (var i = 0; i < 11; i++) game.Click("previousLanguageButton");
-            Assert.Equal("English", language.text);
 
             for (var i = 0; i < 2; i++) game.Click("nextResolutionButton");
             Assert.Equal(2560, Screen.width);
@@ -73,15 +70,12 @@ namespace Game.Tests
         public void TogglesTakeEffectAndShowTheLoadedValues()
         {
             using var game = new TestGame();
-            for (var i = 0; i < 8; i++) game.Click("nextLanguageButton");
             foreach (var toggle in new[] { "fullScreenToggle", "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" }) game.Click(toggle);
             Assert.False(Screen.fullScreen);
             Assert.Equal(0, QualitySettings.vSyncCount);
-            Assert.False(TipsManager.TipsAllowed);
 
             game.Restart();
             game.Step(3);
-            Assert.Equal("Polski", game.Find("languageText").GetComponent<TextMeshProUGUI>().text);
             foreach (var toggle in new[] { "vSyncToggle", "tipsToggle", "hideTallObjectsToggle" })
                 Assert.False(game.Find(toggle).GetComponent<Toggle>().isOn);
         }

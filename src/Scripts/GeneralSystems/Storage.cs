@@ -135,6 +135,7 @@ namespace GeneralSystems
                     prefab.AddComponent<CustomImageUpload>();
                     break;
                 case "window":
+                    prefab.GetComponent<Renderer>().sharedMaterials = new[] { material, material };
                     prefab.AddComponent<Window>();
                     break;
             }

@@ -29,11 +29,7 @@ namespace GeneralSystems.Commands
             CurrentView = id;
             foreach (GameObject piece in PlacingObjects.instance.SpawnedFurniture)
             {
-                if (piece == null || !piece.TryGetComponent(out Window _)) continue;
-                Renderer rend = piece.GetComponent<Renderer>();
-                Material[] materials = rend.materials;
-                materials[^1] = Storage.GetViewMaterial(id);
-                rend.materials = materials;
+                if (piece != null && piece.TryGetComponent(out Window window)) window.ShowView(id);
             }
         }
     }
