@@ -41,9 +41,9 @@ namespace Player
                 case "hover": return EngineHost.Hover(arg);
                 case "type": return EngineHost.Type(arg, parts.Length > 2 ? parts[2] : "");
                 case "slide": return EngineHost.Slide(arg, Number(parts[2]));
-                case "key": EngineHost.PressKey(Key(arg)); return true;
-                case "hold": EngineHost.HoldKey(Key(arg)); return true;
-                case "release": EngineHost.ReleaseKey(Key(arg)); return true;
+                case "key" when Enum.TryParse(arg, true, out KeyCode key): EngineHost.PressKey(key); return true;
+                case "hold" when Enum.TryParse(arg, true, out KeyCode key): EngineHost.HoldKey(key); return true;
+                case "release" when Enum.TryParse(arg, true, out KeyCode key): EngineHost.ReleaseKey(key); return true;
                 case "mouse": EngineHost.SetMouse(Number(arg), Number(parts[2])); return true;
                 case "mousebutton": EngineHost.PressMouseButton((int)Number(arg)); return true;
                 case "scroll": EngineHost.Scroll(Number(arg)); return true;
@@ -56,8 +56,6 @@ namespace Player
         }
 
         private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
-
-        private static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
 
         private static void Look()
         {

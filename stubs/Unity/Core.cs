@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -23,7 +22,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !(o is null) && !o._destroyed;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && _destroyed;
-        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
+        public override int GetHashCode() => base.GetHashCode();
         public static void Destroy(Object obj) { if (obj) EngineHost.PendingDestroy.Add(obj); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, default);
@@ -79,7 +78,6 @@ namespace UnityEngine
         internal static bool IsSerialized(FieldInfo f) =>
             (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute));
 
-        // Arrays and lists are copied with their Objects remapped; other values are shared.
         private static object CloneValue(object value, Dictionary<Object, Object> map)
         {
             if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
@@ -92,8 +90,8 @@ namespace UnityEngine
 
     public partial class GameObject : Object
     {
-        [NonSerialized] internal readonly List<Component> _components = new List<Component>();
-        [NonSerialized] internal Transform _transform;
+        internal readonly List<Component> _components = new List<Component>();
+        internal Transform _transform;
         private bool _active = true;
         public int layer { get; set; }
 
@@ -276,11 +274,10 @@ namespace UnityEngine
         internal bool Done;
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    public sealed class SerializeField : Attribute { }
+    public sealed class SpaceAttribute : Attribute { }
+    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public readonly Type m_Type0;

@@ -68,8 +68,6 @@ namespace UnityEngine
             Screen.height = height;
             fullScreen = fullscreen;
         }
-
-        internal static void Reset() => SetResolution(1920, 1080, true);
     }
 
     public static class QualitySettings

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Transform and RectTransform: hierarchy and local/world position, rotation and scale (a RectTransform's anchoredPosition is its local x, y).
+// Stand-in for Unity's Transform and RectTransform: hierarchy and local/world position, rotation and scale.
 using System;
 using System.Collections.Generic;
 
@@ -55,7 +55,7 @@ namespace UnityEngine
 
         private static Vector3 Inverse(Vector3 s) => new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             var q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotation = _localRotation * q;
@@ -106,10 +106,10 @@ namespace UnityEngine
             t.localPosition = localPosition;
             t._localRotation = _localRotation;
             t.localScale = localScale;
-            t._parent = _parent;
             t._children = _children;
-            if (_parent is object) _parent._children[_parent._children.IndexOf(this)] = t;
             foreach (var child in _children) child._parent = t;
+            t.Attach(_parent);
+            Attach(null);
             _go._components[_go._components.IndexOf(this)] = t;
             _go._transform = t;
             _destroyed = true;

@@ -77,7 +77,7 @@ namespace UnityEngine
             EventSystem.pointerOver = false;
             _hovered = null;
             Time._time = 0;
-            Screen.Reset();
+            Screen.SetResolution(1920, 1080, true);
             QualitySettings.vSyncCount = 1;
             PlayerPrefs.Unload();
             _context = new LoopContext();
@@ -233,15 +233,15 @@ namespace UnityEngine
 
         private sealed class LoopContext : SynchronizationContext
         {
-            private readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            private readonly ConcurrentQueue<Action> _queue = new ConcurrentQueue<Action>();
 
-            public override void Post(SendOrPostCallback d, object state) => _queue.Enqueue((d, state));
+            public override void Post(SendOrPostCallback d, object state) => _queue.Enqueue(() => d(state));
 
             public void Run()
             {
                 for (var n = _queue.Count; n > 0 && _queue.TryDequeue(out var work); n--)
                 {
-                    try { work.Item1(work.Item2); }
+                    try { work(); }
                     catch (Exception e) { Debug.LogException(e); }
                 }
             }
