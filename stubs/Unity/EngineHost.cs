@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static readonly List<Object> PendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> Messages = new Dictionary<(Type, string), MethodInfo>();
         private static List<(KeyCode key, bool down)> _keys = new List<(KeyCode, bool)>(), _keysAfter = new List<(KeyCode, bool)>();
+        private const float MOUSE_SENSITIVITY = 0.1f;
         private static Vector2 _scroll, _delta;
         private static LoopContext _context = new LoopContext();
         private static string _dataPath, _persistentDataPath;
@@ -100,9 +101,14 @@ namespace UnityEngine
         public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
         public static void HoldMouseButton(int button) => HoldKey(KeyCode.Mouse0 + button);
         public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
-        public static void SetMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0);
         public static void Scroll(float dy) => _scroll.y += dy;
-        public static void SetMouseDelta(float dx, float dy) => _delta = new Vector2(dx, dy);
+
+        // The axes "Mouse X" and "Mouse Y" read the pointer's move in the next frame, at Unity's default sensitivity.
+        public static void SetMouse(float x, float y)
+        {
+            _delta += new Vector2(x - Input.mousePosition.x, y - Input.mousePosition.y) * MOUSE_SENSITIVITY;
+            Input.mousePosition = new Vector3(x, y, 0);
+        }
 
         private static void UpdateInput()
         {

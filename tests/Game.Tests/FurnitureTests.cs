@@ -167,9 +167,9 @@ namespace Game.Tests
             var bookcase = game.Take("furniture", "bookcase", new Vector3(1, 0, 1)).GetComponent<Renderer>();
             var chair = game.Take("furniture", "chair", new Vector3(-1, 0, 0)).GetComponent<Renderer>();
             EngineHost.HoldMouseButton(1);
-            for (var i = 0; i < 5; i++)
+            for (var i = 1; i <= 5; i++)
             {
-                EngineHost.SetMouseDelta(0, -5);
+                EngineHost.SetMouse(900, 500 - 50 * i);
                 game.Step();
             }
             Assert.True(!bookcase.enabled && chair.enabled);

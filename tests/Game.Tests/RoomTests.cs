@@ -181,9 +181,9 @@ namespace Game.Tests
             Assert.NotEqual(moved, cam.transform.position);
 
             EngineHost.HoldMouseButton(1);
-            for (var i = 0; i < 20; i++)
+            for (var i = 1; i <= 20; i++)
             {
-                EngineHost.SetMouseDelta(0, -1);
+                EngineHost.SetMouse(700, 300 - 10 * i);
                 game.Step();
             }
             EngineHost.ReleaseMouseButton(1);
