@@ -87,7 +87,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Dictionary<int, Vector4> _vectors = new Dictionary<int, Vector4>();
+        private Dictionary<int, object> _properties = new Dictionary<int, object>();
         private HashSet<string> _keywords = new HashSet<string>();
 
         public Material(Shader shader) { }
@@ -96,7 +96,7 @@ namespace UnityEngine
         {
             name = source.name;
             color = source.color;
-            _vectors = new Dictionary<int, Vector4>(source._vectors);
+            _properties = new Dictionary<int, object>(source._properties);
             _keywords = new HashSet<string>(source._keywords);
         }
 
@@ -106,12 +106,10 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
 
-        // Nothing renders: only vector properties are kept, to be read back.
-        public void SetColor(int nameID, Color value) { }
-        public void SetTexture(int nameID, Texture2D value) { }
-        public void SetTextureScale(int nameID, Vector2 value) { }
-        public void SetVector(int nameID, Vector4 value) => _vectors[nameID] = value;
-        public Vector4 GetVector(int nameID) => _vectors.TryGetValue(nameID, out var value) ? value : default;
+        public void SetColor(int nameID, Color value) => _properties[nameID] = value;
+        public void SetTexture(int nameID, Texture2D value) => _properties[nameID] = value;
+        public void SetTextureScale(int nameID, Vector2 value) => _properties[nameID] = value;
+        public void SetVector(int nameID, Vector4 value) => _properties[nameID] = value;
     }
 
     public enum TextureFormat { ARGB32 = 5 }
