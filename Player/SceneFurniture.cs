@@ -36,8 +36,6 @@ namespace Player
             Add<ScaleToolManager>("scaleToolManager");
             Add<RoomRotation>("roomRotation");
 
-            PlacingObjects.isHoveringObject = false;
-            PlacingObjects.canSelectObject = true;
             var placing = Add<PlacingObjects>("placingObjects");
             Set(placing, "roomViewCamera", GameCamera);
             Set(placing, "defaultParent", RoomRoot);

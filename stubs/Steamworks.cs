@@ -79,7 +79,7 @@ namespace Steamworks
         {
             public string title, description;
             public string[] tags;
-            internal string content;
+            internal string content, preview;
         }
 
         private static readonly Dictionary<ulong, ItemInfo> s_updates = new Dictionary<ulong, ItemInfo>();
@@ -104,7 +104,7 @@ namespace Steamworks
         public static bool SetItemTitle(UGCUpdateHandle_t handle, string pchTitle) => Update(handle, info => info.title = pchTitle);
         public static bool SetItemDescription(UGCUpdateHandle_t handle, string pchDescription) => Update(handle, info => info.description = pchDescription);
         public static bool SetItemTags(UGCUpdateHandle_t updateHandle, IList<string> pTags) => Update(updateHandle, info => info.tags = pTags.ToArray());
-        public static bool SetItemPreview(UGCUpdateHandle_t handle, string pszPreviewFile) => true;
+        public static bool SetItemPreview(UGCUpdateHandle_t handle, string pszPreviewFile) => Update(handle, info => info.preview = pszPreviewFile);
         public static bool SetItemContent(UGCUpdateHandle_t handle, string pszContentFolder) => Update(handle, info => info.content = pszContentFolder);
 
         private static bool Update(UGCUpdateHandle_t handle, Action<ItemInfo> set)
@@ -120,6 +120,7 @@ namespace Steamworks
             Directory.CreateDirectory(Path.Combine(target, "content"));
             foreach (var file in Directory.GetFiles(info.content))
                 File.Copy(file, Path.Combine(target, "content", Path.GetFileName(file)), true);
+            File.Copy(info.preview, Path.Combine(target, "preview" + Path.GetExtension(info.preview)), true);
             File.WriteAllText(Path.Combine(target, "item.json"), JsonUtility.ToJson(info));
             return new SteamAPICall_t(new SubmitItemUpdateResult_t(EResult.k_EResultOK));
         }

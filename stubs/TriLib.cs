@@ -1,39 +1,10 @@
-// Stand-in for TriLib (TriLibCore model loading, Wavefront OBJ only, and TriLibCore.SFB's file dialog, answered by EngineHost.QueueFile).
+// Stand-in for TriLib (TriLibCore model loading, Wavefront OBJ only, and TriLibCore.SFB's file dialog, answered by the file that the host queued with EngineHost.QueueFile).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-
-namespace UnityEngine
-{
-    public static partial class EngineHost
-    {
-        private static List<Action> s_later;
-
-        internal static string QueuedFile { get; private set; }
-
-        public static void QueueFile(string path) => QueuedFile = path;
-
-        // Runs an action in the next frame's Tick, as background work's results reach Unity's main thread.
-        internal static void Later(Action action)
-        {
-            if (s_later == null)
-            {
-                s_later = new List<Action>();
-                Tick += () =>
-                {
-                    var due = s_later.ToArray();
-                    s_later.Clear();
-                    foreach (var run in due) Raise(run);
-                };
-                Resetting += () => { s_later.Clear(); QueuedFile = null; };
-            }
-            s_later.Add(action);
-        }
-    }
-}
 
 namespace TriLibCore
 {

@@ -78,7 +78,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
@@ -129,7 +128,7 @@ namespace UnityEngine
             {
                 if (!Object.IsSerialized(f) || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
-                p.Get = f.GetValue;
+                p.Get = f.FieldType == typeof(string) ? o => f.GetValue(o) ?? "" : f.GetValue;
                 p.Set = f.SetValue;
                 info.Properties.Add(p);
             }

@@ -24,6 +24,7 @@ namespace UnityEngine
         private static Vector2 _scroll, _delta;
         private static LoopContext _context = new LoopContext();
         private static string _dataPath, _persistentDataPath;
+        private static List<Action> _later = new List<Action>();
 
         public static event Action Tick;
         public static event Action Resetting;
@@ -44,6 +45,9 @@ namespace UnityEngine
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && !mb._started) { mb._started = true; Send(mb, "Start"); }
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "Update");
                 Raise(Tick);
+                var due = _later;
+                _later = new List<Action>();
+                foreach (var run in due) Raise(run);
                 EventSystem.pointerOver = false;
                 foreach (var mb in Behaviours.ToArray()) if (mb.Runs && mb._started) Send(mb, "LateUpdate");
                 RunCoroutines(false);
@@ -77,6 +81,8 @@ namespace UnityEngine
             Input.mousePosition = Vector3.zero;
             EventSystem.pointerOver = false;
             _hovered = null;
+            _later.Clear();
+            QueuedFile = null;
             Time._time = 0;
             Screen.SetResolution(1920, 1080, true);
             QualitySettings.vSyncCount = 1;
@@ -102,6 +108,13 @@ namespace UnityEngine
         public static void HoldMouseButton(int button) => HoldKey(KeyCode.Mouse0 + button);
         public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
         public static void Scroll(float dy) => _scroll.y += dy;
+
+        internal static string QueuedFile { get; private set; }
+
+        public static void QueueFile(string path) => QueuedFile = path;
+
+        // Runs an action in the next frame, as background work's results reach Unity's main thread.
+        internal static void Later(Action action) => _later.Add(action);
 
         // The axes "Mouse X" and "Mouse Y" read the pointer's move in the next frame, at Unity's default sensitivity.
         public static void SetMouse(float x, float y)

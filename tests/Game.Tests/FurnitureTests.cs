@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using Furniture;
-using GeneralSystems;
 using GeneralSystems.Switchable;
 using PetsDLC;
 using Placing;
 using Player;
+using Saving;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.WorldInput;
@@ -180,20 +181,24 @@ namespace Game.Tests
         [Fact]
         public void PiecesLoadFromASaveWithTheirState()
         {
-            using var game = Play();
-            var table = game.Take("furniture", "table", Vector3.zero);
-            var placing = PlacingObjects.instance;
-            placing.LoadObject(Storage.GetObjectDefaultPrefab("lamp"), "lamp", new Vector3(0.2f, 0.755f, 0), 90, Vector3.one * 100, Vector2.zero,
-                new List<Color> { new Color(0, 0, 1, 1) }, 0, "", true, false, true, true);
-            placing.LoadObjectAsync("cat", new Vector3(1, 0, 1), 0, Vector3.one * 100, Vector2.zero, new List<Color>(), 2, "", false, true, true, false);
+            using var game = new TestGame(false);
+            var save = new SaveData { roomSaved = true, roomPoints = { new(-3, -2), new(3, -2), new(3, 2), new(-3, 2) } };
+            for (var i = 0; i < 8; i++) save.walls.Add(new WallData { colors = { default, default, default } });
+            var scale = Vector3.one * 100;
+            save.furniture.Add(new PieceData { type = "table", scale = scale });
+            save.furniture.Add(new PieceData { type = "lamp", position = new Vector3(0.2f, 0.755f, 0), scale = scale, colors = { Color.black }, active = true, lightFetched = true, mirrored = true });
+            save.furniture.Add(new PieceData { type = "cat", position = new Vector3(1, 0, 1), scale = scale, animIndex = 2 });
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "room1.json"), JsonUtility.ToJson(save));
+            Scene.Build();
             game.Step(3);
 
-            var lamp = placing.SpawnedFurniture[1];
+            var pieces = PlacingObjects.instance.SpawnedFurniture;
+            var lamp = pieces[1];
             Assert.True(lamp.GetComponent<ISwitchable>().IsOn);
             Assert.Equal(-100, lamp.transform.localScale.x, 1);
-            Assert.Equal(new Color(0, 0, 1, 1), lamp.GetComponent<Renderer>().sharedMaterials[0].color);
-            Assert.Contains(lamp, table.GetComponent<FurniturePiece>().childObjects);
-            Assert.Equal(2, placing.SpawnedFurniture[2].GetComponent<PetsAnimationController>().animIndex);
+            Assert.Equal(Color.black, lamp.GetComponent<Renderer>().sharedMaterials[0].color);
+            Assert.Contains(lamp, pieces[0].GetComponent<FurniturePiece>().childObjects);
+            Assert.Equal(2, pieces[2].GetComponent<PetsAnimationController>().animIndex);
         }
     }
 }

@@ -39,14 +39,16 @@ namespace Game.Tests
 
             game.Click("bluePrintButton");
             Assert.True(Scene.BlueprintCamera.gameObject.activeSelf);
-            Draw(game, 5, 5, 9, 5, 9, 7, 7, 7, 7, 9, 5, 9, 5, 5);
+            Draw(game, 5, 1, 9, 1, 9, 3, 7, 3, 7, 9, 5, 9, 5, 1);
             game.Click("blueprintBuildButton");
             game.Wait(0.5f);
 
             Assert.False(Scene.BlueprintCamera.gameObject.activeSelf);
             Assert.Equal(6, Scene.Room.Walls.Count);
             Assert.Equal(6, Scene.Room.Columns.Count);
-            Assert.Equal(2.5f, Scene.OverlayCamera.orthographicSize, 2);
+            EngineHost.PressKey(KeyCode.C);
+            game.Wait(2);
+            Assert.Equal(4, Scene.GameCamera.orthographicSize, 1);
             Assert.False(outside);
             Assert.True(inside);
         }

@@ -14,27 +14,6 @@ namespace Game.Tests
 {
     public class SavingTests
     {
-        private static void ClickWorld(TestGame game, Vector3 point)
-        {
-            var cam = Scene.GameCamera.transform;
-            var size = Scene.GameCamera.orthographicSize;
-            var offset = point - cam.position;
-            EngineHost.SetMouse((Vector3.Dot(offset, cam.right) / (size * Screen.width / Screen.height) + 1) / 2 * Screen.width,
-                (Vector3.Dot(offset, cam.up) / size + 1) / 2 * Screen.height);
-            game.Step(2);
-            EngineHost.PressMouseButton(0);
-            game.Wait(0.5f);
-        }
-
-        private static void Place(TestGame game, string tab, string type, Vector3 point, float scroll = 0)
-        {
-            if (!game.Find(type + "Item")) game.Click(tab + "TabButton");
-            game.Click(type + "Item");
-            game.Step(2);
-            if (scroll != 0) EngineHost.Scroll(scroll);
-            ClickWorld(game, point);
-        }
-
         private static void OpenRooms(TestGame game)
         {
             game.Click("openMenuButton");
@@ -66,16 +45,18 @@ namespace Game.Tests
             game.Click("playButton");
             game.Wait(0.5f);
             game.Click("shopButton");
-            Place(game, "furniture", "chair", new Vector3(1, 0, 1), 1);
-            Place(game, "furniture", "table", new Vector3(-1.5f, 0, -0.5f));
-            ClickWorld(game, new Vector3(0, 2, 1.9f));
+            game.Take("furniture", "chair");
+            EngineHost.Scroll(1);
+            game.ClickAt(new Vector3(1, 0, 1));
+            game.Take("furniture", "table", new Vector3(-1.5f, 0, -0.5f));
+            game.ClickAt(new Vector3(0, 2, 1.9f));
             EngineHost.Slide("redColorSlider", 0.2f);
             game.Step(2);
             game.Click("windowViewsTabButton");
             game.Click("windowView2");
             game.Click("floorsTabButton");
             game.Click("floorItem3");
-            ClickWorld(game, Vector3.zero);
+            game.ClickAt(Vector3.zero);
             EngineHost.PressKey(KeyCode.Escape);
             game.Step();
             var room1 = Pieces();
@@ -92,7 +73,7 @@ namespace Game.Tests
             Assert.Equal(Color.white, WallColor(2));
             Assert.Equal(0, WindowViewCommand.CurrentView);
             Assert.NotEqual(FloorColor3, FloorColor);
-            Place(game, "furniture", "chair", Vector3.zero);
+            game.Take("furniture", "chair", Vector3.zero);
             var room2 = Pieces();
 
             OpenRooms(game);
@@ -120,7 +101,7 @@ namespace Game.Tests
             game.Click("playButton");
             game.Wait(0.5f);
             game.Click("shopButton");
-            Place(game, "furniture", "chair", Vector3.zero);
+            game.Take("furniture", "chair", Vector3.zero);
             game.Click("bluePrintButton");
             EngineHost.HoldMouseButton(0);
             game.Step();

@@ -103,16 +103,8 @@ namespace Game.Tests
             game.Click("workshopFloorItem1");
             Assert.True(FloorPainting.PaintingFloorsActive);
             Assert.Null(game.Find("brokenItem"));
-            game.Click("rugItem");
-            var cam = Scene.GameCamera;
-            var offset = -cam.transform.position;
-            EngineHost.SetMouse((Vector3.Dot(offset, cam.transform.right) / (cam.orthographicSize * Screen.width / Screen.height) + 1) / 2 * Screen.width,
-                (Vector3.Dot(offset, cam.transform.up) / cam.orthographicSize + 1) / 2 * Screen.height);
-            game.Step(2);
-            EngineHost.PressMouseButton(0);
-            game.Wait(0.3f);
+            Assert.Equal("rug", game.Take("workshop", "rug", Vector3.zero).GetComponent<FurniturePiece>().type);
             Assert.False(PlacingObjects.isHoveringObject);
-            Assert.Equal("rug", Scene.RoomRoot.GetChild(Scene.RoomRoot.childCount - 1).GetComponent<FurniturePiece>().type);
 
             Directory.Delete(Path.Combine(game.Folder, "workshop", "1"), true);
             game.Restart();
