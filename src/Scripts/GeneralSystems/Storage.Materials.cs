@@ -9,7 +9,7 @@ namespace GeneralSystems
     public static partial class Storage
     {
         private static readonly MaterialsFile _materials = JsonUtility.FromJson<MaterialsFile>(Resources.Load<TextAsset>("Materials").text);
-        private static readonly Sprite _materialIcon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        private static readonly Sprite _blankIcon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
         private static readonly Dictionary<string, WallMaterialsData> _wallMaterials = _materials.walls.Select(CreateWallMaterial).ToDictionary(data => data.materialID);
         private static readonly Dictionary<string, FloorMaterialsData> _floorMaterials = _materials.floors.Select(CreateFloorMaterial).ToDictionary(data => data.materialID);
         private static readonly Material[] _views = _materials.views.Select((color, id) => CreateMaterial(color, id.ToString())).ToArray();
@@ -32,7 +32,7 @@ namespace GeneralSystems
         public static bool GetWallMaterialIsNew(string id) => _materials.newWalls.Contains(id);
         public static bool GetFloorMaterialIsNew(string id) => _materials.newFloors.Contains(id);
         public static Material GetViewMaterial(int id) => _views[id];
-        public static Sprite GetViewIcon(int id) => _materialIcon;
+        public static Sprite GetViewIcon(int id) => _blankIcon;
 
         public static void AddWorkshopWallPaper(WallMaterialsData data) => _wallMaterials[data.materialID] = data;
         public static void AddWorkshopFloor(FloorMaterialsData data) => _floorMaterials[data.materialID] = data;
@@ -42,7 +42,7 @@ namespace GeneralSystems
             var data = ScriptableObject.CreateInstance<WallMaterialsData>();
             data.materialID = (index + 1).ToString();
             data.material = CreateMaterial(color, data.materialID);
-            data.materialIcon = _materialIcon;
+            data.materialIcon = _blankIcon;
             data.canChangeColor = !_materials.fixedColorWalls.Contains(data.materialID);
             return data;
         }
@@ -52,7 +52,7 @@ namespace GeneralSystems
             var data = ScriptableObject.CreateInstance<FloorMaterialsData>();
             data.materialID = (index + 1).ToString();
             data.material = CreateMaterial(color, data.materialID);
-            data.materialIcon = _materialIcon;
+            data.materialIcon = _blankIcon;
             return data;
         }
 

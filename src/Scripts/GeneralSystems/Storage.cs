@@ -74,7 +74,6 @@ namespace GeneralSystems
             _prefabsParent = new GameObject("furniturePrefabs");
             _prefabsParent.SetActive(false);
             var catalogue = JsonUtility.FromJson<Catalogue>(Resources.Load<TextAsset>("Catalogue").text);
-            var icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             foreach (var item in catalogue.items)
             {
                 var data = ScriptableObject.CreateInstance<FurnitureData>();
@@ -83,7 +82,7 @@ namespace GeneralSystems
                 data.defaultRotation = item.defaultRotation;
                 data.placeableSurfaces = LayerMask.GetMask(item.placeableSurfaces.ToArray());
                 data.collideSurfaces = LayerMask.GetMask(item.collideSurfaces.ToArray());
-                data.icon = icon;
+                data.icon = _blankIcon;
                 data.requireDlc = item.requireDlc;
                 data.dlcAppId = item.dlcAppId;
                 data.isNew = item.isNew;

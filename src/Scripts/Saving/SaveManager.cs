@@ -81,7 +81,7 @@ namespace Saving
                 var slot = slots[i - 1];
                 data.saveName = slot.GetSaveName();
                 data.date = slot.GetDate();
-                data.image = Convert.ToBase64String(slot.GetTexture().EncodeToPNG());
+                if (i == CurrentSaveSlot || string.IsNullOrEmpty(data.image)) data.image = Convert.ToBase64String(slot.GetTexture().EncodeToPNG());
                 File.WriteAllText(GetPath(i), JsonUtility.ToJson(data));
             }
         }
