@@ -156,7 +156,9 @@ namespace Game.Tests
         {
             using var game = Play();
             var clock = game.Take("wallItems", "clock", new Vector3(0, 1.5f, 1.88f));
-            Scene.Room.GenerateRoom(new List<Vector2> { new Vector2(-3, -2), new Vector2(1, -2), new Vector2(1, 3), new Vector2(-3, 3) });
+            game.Click("bluePrintButton");
+            game.Draw(2, 3, 6, 3, 6, 8, 2, 8, 2, 3);
+            game.Click("blueprintBuildButton");
             game.Wait(0.5f);
             Assert.True(clock == null);
         }

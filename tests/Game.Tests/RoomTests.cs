@@ -12,20 +12,6 @@ namespace Game.Tests
 {
     public class RoomTests
     {
-        private static void Draw(TestGame game, params int[] xy)
-        {
-            EngineHost.HoldMouseButton(0);
-            game.Step();
-            game.Click($"bpPoint_{xy[0]}_{xy[1]}");
-            for (var i = 2; i < xy.Length; i += 2)
-            {
-                Assert.True(EngineHost.Hover($"bpPoint_{xy[i]}_{xy[i + 1]}"));
-                game.Step();
-            }
-            EngineHost.ReleaseMouseButton(0);
-            game.Step();
-        }
-
         private static Color WallColor(int wall) => Scene.Room.Walls[wall].GetComponent<Renderer>().materials[1].color;
 
         private static string Message => EngineHost.Find("blueprintMessageText").GetComponent<TextMeshProUGUI>().text;
@@ -39,7 +25,7 @@ namespace Game.Tests
 
             game.Click("bluePrintButton");
             Assert.True(Scene.BlueprintCamera.gameObject.activeSelf);
-            Draw(game, 5, 1, 9, 1, 9, 3, 7, 3, 7, 9, 5, 9, 5, 1);
+            game.Draw(5, 1, 9, 1, 9, 3, 7, 3, 7, 9, 5, 9, 5, 1);
             game.Click("blueprintBuildButton");
             game.Wait(0.5f);
 
@@ -60,11 +46,11 @@ namespace Game.Tests
             LanguageManager.CurrentLanguage = Language.German;
             game.Click("bluePrintButton");
 
-            Draw(game, 5, 5, 7, 7);
+            game.Draw(5, 5, 7, 7);
             Assert.Equal("Wände können nur gerade entlang des Rasters verlaufen", Message);
-            Draw(game, 5, 5, 8, 5, 8, 7, 6, 7, 6, 4);
+            game.Draw(5, 5, 8, 5, 8, 7, 6, 7, 6, 4);
             Assert.Equal("Wände dürfen sich nicht kreuzen", Message);
-            Draw(game, 5, 5, 6, 5, 6, 6, 5, 6, 5, 5);
+            game.Draw(5, 5, 6, 5, 6, 6, 5, 6, 5, 5);
             Assert.Equal("Der Raum ist zu klein", Message);
             game.Click("blueprintBuildButton");
             Assert.Equal("Schließe den Umriss an seinem ersten Punkt", Message);
@@ -77,7 +63,7 @@ namespace Game.Tests
             using var game = Play();
             game.Take("furniture", "chair", new Vector3(0, 0, 0));
             game.Click("bluePrintButton");
-            Draw(game, 2, 2, 8, 2, 8, 8, 2, 8, 2, 2);
+            game.Draw(2, 2, 8, 2, 8, 8, 2, 8, 2, 2);
             Assert.Equal(4, Scene.BlueprintPanel.Find("blueprintLines").childCount);
 
             game.Click("blueprintDeleteAllButton");

@@ -103,16 +103,7 @@ namespace Game.Tests
             game.Click("shopButton");
             game.Take("furniture", "chair", Vector3.zero);
             game.Click("bluePrintButton");
-            EngineHost.HoldMouseButton(0);
-            game.Step();
-            game.Click("bpPoint_2_2");
-            foreach (var point in new[] { "8_2", "8_8", "2_8", "2_2" })
-            {
-                Assert.True(EngineHost.Hover("bpPoint_" + point));
-                game.Step();
-            }
-            EngineHost.ReleaseMouseButton(0);
-            game.Step();
+            game.Draw(2, 2, 8, 2, 8, 8, 2, 8, 2, 2);
             game.Click("blueprintBuildButton");
             game.Wait(0.5f);
             var drawn = Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,9 @@ namespace Game.Tests
             .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .Where(field => !field.IsLiteral)
             .ToDictionary(field => field, field => field.GetValue(null));
+
+        // The frame loop holds this pool thread; the timers behind the game's Task.Delay need free pool threads to resume in time under load.
+        static TestGame() => ThreadPool.SetMinThreads(Environment.ProcessorCount * 4, Environment.ProcessorCount * 4);
 
         public TestGame(bool build = true)
         {

@@ -1,5 +1,6 @@
 using Player;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -40,6 +41,23 @@ namespace Game.Tests
             game.Step(2);
             if (placeAt.HasValue) game.ClickAt(placeAt.Value);
             return Scene.RoomRoot.GetChild(Scene.RoomRoot.childCount - 1).gameObject;
+        }
+
+        /// <summary>
+        /// Draws an outline in the blueprint through the grid points (x, y pairs), the left button held.
+        /// </summary>
+        public static void Draw(this TestGame game, params int[] xy)
+        {
+            EngineHost.HoldMouseButton(0);
+            game.Step();
+            game.Click($"bpPoint_{xy[0]}_{xy[1]}");
+            for (var i = 2; i < xy.Length; i += 2)
+            {
+                Assert.True(EngineHost.Hover($"bpPoint_{xy[i]}_{xy[i + 1]}"));
+                game.Step();
+            }
+            EngineHost.ReleaseMouseButton(0);
+            game.Step();
         }
 
         public static void Undo(this TestGame game)
