@@ -12,7 +12,7 @@ namespace Steam.Workshop
             var floorData = ScriptableObject.CreateInstance<FloorMaterialsData>();
             var tiling = MaterialConverter.instance.BytesToVector2(File.ReadAllBytes("WorkshopFloors/" + materialName + ".bin"));
             var sampleTexture = WorkshopUtilities.GetImageFromFolder(Application.dataPath + "/Floors/Workshop/" + materialName);
-            floorData.material = new Material(baseMaterial);
+            floorData.material = new Material(baseMaterial) { name = materialName };
             floorData.material.SetTexture(MainTex, sampleTexture);
             floorData.material.SetVector(Tiling, tiling);
             floorData.materialID = materialName;

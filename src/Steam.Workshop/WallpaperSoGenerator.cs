@@ -24,6 +24,7 @@ namespace Steam.Workshop
             var wallData = ScriptableObject.CreateInstance<WallMaterialsData>();
 
             var material = new Material(baseMaterial);
+            material.name = materialName;
             
             var tiling = MaterialConverter.instance.BytesToVector2(File.ReadAllBytes("WorkshopWallpapers/" + materialName + ".bin"));
             var sampleTexture = WorkshopUtilities.GetImageFromFolder(Application.dataPath + "/Wallpapers/Workshop/" + materialName);

@@ -99,9 +99,12 @@ namespace Game.Tests
             game.Wait(0.5f);
             game.Click("workshopTabButton");
             game.Click("workshopWallItem1");
-            Assert.True(WallsPainting.PaintingWallsActive);
+            game.ClickAt(new Vector3(0, 2, 1.9f));
             game.Click("workshopFloorItem1");
             Assert.True(FloorPainting.PaintingFloorsActive);
+            game.ClickAt(Vector3.zero);
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step();
             Assert.Null(game.Find("brokenItem"));
             Assert.Equal("rug", game.Take("workshop", "rug", Vector3.zero).GetComponent<FurniturePiece>().type);
             Assert.False(PlacingObjects.isHoveringObject);
@@ -112,6 +115,8 @@ namespace Game.Tests
             Assert.False(Directory.Exists(Path.Combine(Application.dataPath, "Wallpapers", "Workshop", "paper")));
             Assert.False(File.Exists("WorkshopWallpapers/paper.bin"));
             Assert.True(File.Exists("WorkshopFloors/parquet.bin"));
+            Assert.Equal("parquet", Scene.Room.Floors[0].GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Equal("rug", PlacingObjects.instance.SpawnedFurniture.Single().GetComponent<FurniturePiece>().type);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace GeneralSystems
             public string[] newFloors;
         }
 
-        public static WallMaterialsData GetWallMaterial(string id) => _wallMaterials[id];
-        public static FloorMaterialsData GetFloorMaterial(string id) => _floorMaterials[id];
+        public static WallMaterialsData GetWallMaterial(string id) => _wallMaterials.GetValueOrDefault(id);
+        public static FloorMaterialsData GetFloorMaterial(string id) => _floorMaterials.GetValueOrDefault(id);
         public static Sprite GetWallMaterialIcon(string id) => _wallMaterials[id].materialIcon;
         public static Sprite GetFloorMaterialIcon(string id) => _floorMaterials[id].materialIcon;
         public static bool GetWallMaterialIsNew(string id) => _materials.newWalls.Contains(id);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GeneralSystems;
 using GeneralSystems.Commands;
 using GeneralSystems.Switchable;
@@ -9,6 +10,7 @@ using Localization;
 using Placing;
 using RoomCreation;
 using RoomCreation.Walls;
+using Steamworks;
 using UI.MainMenu;
 using UI.Tips;
 using UnityEngine;
@@ -30,6 +32,7 @@ namespace Saving
         private SaveData _startingRoom;
         private Material _startingFloor;
         private int _piecesToLoad;
+        private bool _workshopItemsDownloaded;
 
         private void Awake()
         {
@@ -37,6 +40,7 @@ namespace Saving
             CurrentSaveSlot = 1;
             GameLoaded = false;
             PlacingObjects.OnFurnitureElementLoaded += OnPieceLoaded;
+            SteamWorkshop.OnAllItemsDownloaded += OnWorkshopItemsDownloaded;
         }
 
         private IEnumerator Start()
@@ -55,8 +59,11 @@ namespace Saving
                 texture.LoadImage(Convert.FromBase64String(data.image));
                 slots[i].SetImage(texture);
             }
+            while (!_workshopItemsDownloaded && SteamUser.BLoggedOn()) yield return null;
             Load();
         }
+
+        private void OnWorkshopItemsDownloaded() => _workshopItemsDownloaded = true;
 
         public void ChangeCurrentSaveSlot(int index)
         {
@@ -158,6 +165,7 @@ namespace Saving
             Options.hideTallObjects = data.hideTallObjects;
             LoadRoom(data);
 
+            data.furniture.RemoveAll(piece => !CanLoad(piece.type));
             _piecesToLoad = data.furniture.Count;
             if (_piecesToLoad == 0) FinishLoad();
             foreach (var piece in data.furniture)
@@ -170,6 +178,9 @@ namespace Saving
             }
         }
 
+        private static bool CanLoad(string type) => Storage.Furniture.Any(item => item.type == type) &&
+                                                     !(Storage.GetObjectRequireDlc(type) && !SteamApps.BIsDlcInstalled(Storage.GetObjectDlcAppID(type)));
+
         private void LoadRoom(SaveData data)
         {
             var room = RoomCreationManager.instance;
@@ -177,10 +188,12 @@ namespace Saving
             var walls = GetWalls();
             for (var i = 0; i < walls.Count; i++)
             {
-                if (data.walls[i].material != "") walls[i].SetMaterial(Storage.GetWallMaterial(data.walls[i].material));
+                var material = Storage.GetWallMaterial(data.walls[i].material);
+                if (material) walls[i].SetMaterial(material);
                 walls[i].SetWallMaterialColors(data.walls[i].colors);
             }
-            room.SetFloorMaterial(data.floorMaterial == "" ? _startingFloor : new Material(Storage.GetFloorMaterial(data.floorMaterial).material));
+            var floor = Storage.GetFloorMaterial(data.floorMaterial);
+            room.SetFloorMaterial(floor ? new Material(floor.material) : _startingFloor);
             if (data.windowView != WindowViewCommand.CurrentView) new WindowViewCommand(data.windowView).Execute();
         }
 
@@ -203,6 +216,7 @@ namespace Saving
         private void OnDestroy()
         {
             PlacingObjects.OnFurnitureElementLoaded -= OnPieceLoaded;
+            SteamWorkshop.OnAllItemsDownloaded -= OnWorkshopItemsDownloaded;
         }
     }
 }
