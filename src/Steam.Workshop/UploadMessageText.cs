@@ -1,9 +1,10 @@
 using Localization;
+using TMPro;
 using UnityEngine;
 
 namespace Steam.Workshop
 {
-    [RequireComponent(typeof(LocalizedText))]
+    [RequireComponent(typeof(TextMeshProUGUI))]
     public class UploadMessageText : MonoBehaviour
     {
         [SerializeField] private bool notification;
@@ -16,7 +17,7 @@ namespace Steam.Workshop
                 UploadMessagesManager.OnNewErrorMessageSet += Show;
         }
 
-        private void Show(WorkshopMessagesFields message) => GetComponent<LocalizedText>().Show(message);
+        private void Show(WorkshopMessagesFields message) => GetComponent<TextMeshProUGUI>().text = LanguageManager.GetText(message);
 
         private void OnDestroy()
         {

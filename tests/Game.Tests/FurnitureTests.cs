@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Furniture;
 using GeneralSystems.Switchable;
-using PetsDLC;
 using Placing;
 using Player;
 using Saving;
@@ -189,7 +188,6 @@ namespace Game.Tests
             var scale = Vector3.one * 100;
             save.furniture.Add(new PieceData { type = "table", scale = scale });
             save.furniture.Add(new PieceData { type = "lamp", position = new Vector3(0.2f, 0.755f, 0), scale = scale, colors = { Color.black }, active = true, lightFetched = true, mirrored = true });
-            save.furniture.Add(new PieceData { type = "cat", position = new Vector3(1, 0, 1), scale = scale, animIndex = 2 });
             File.WriteAllText(Path.Combine(Application.persistentDataPath, "room1.json"), JsonUtility.ToJson(save));
             Scene.Build();
             game.Step(3);
@@ -200,7 +198,6 @@ namespace Game.Tests
             Assert.Equal(-100, lamp.transform.localScale.x, 1);
             Assert.Equal(Color.black, lamp.GetComponent<Renderer>().sharedMaterials[0].color);
             Assert.Contains(lamp, pieces[0].GetComponent<FurniturePiece>().childObjects);
-            Assert.Equal(2, pieces[2].GetComponent<PetsAnimationController>().animIndex);
         }
     }
 }

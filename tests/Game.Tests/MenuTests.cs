@@ -81,16 +81,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AShownMessageFollowsALanguageChange()
-        {
-            using var game = new TestGame();
-            game.Click("wallpaperTabButton");
-            game.Click("wallpaperUploadButton");
-            game.Click("nextLanguageButton");
-            Assert.Equal("Gib einen Titel ein", game.Find("uploadErrorText").GetComponent<TextMeshProUGUI>().text);
-        }
-
-        [Fact]
         public void ThemeSwitchRecoloursTheSwitchers()
         {
             using var game = new TestGame();

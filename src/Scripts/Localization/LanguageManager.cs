@@ -6,20 +6,9 @@ namespace Localization
 {
     public static class LanguageManager
     {
-        public static event Action<Language> OnLanguageChanged;
-
-        private static Language _currentLanguage;
         private static Dictionary<string, string[]> _texts;
 
-        public static Language CurrentLanguage
-        {
-            get => _currentLanguage;
-            set
-            {
-                _currentLanguage = value;
-                OnLanguageChanged?.Invoke(value);
-            }
-        }
+        public static Language CurrentLanguage { get; set; }
 
         public static string GetText(Enum message)
         {
@@ -30,7 +19,7 @@ namespace Localization
                     _texts[entry.key] = entry.values;
             }
 
-            return _texts[message.ToString()][(int) _currentLanguage];
+            return _texts[message.ToString()][(int) CurrentLanguage];
         }
 
         [Serializable]

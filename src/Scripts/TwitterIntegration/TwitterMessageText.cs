@@ -1,9 +1,10 @@
 using Localization;
+using TMPro;
 using UnityEngine;
 
 namespace TwitterAPI
 {
-    [RequireComponent(typeof(LocalizedText))]
+    [RequireComponent(typeof(TextMeshProUGUI))]
     public class TwitterMessageText : MonoBehaviour
     {
         private void Awake()
@@ -11,7 +12,7 @@ namespace TwitterAPI
             TwitterUIManager.OnNewMessageSet += Show;
         }
 
-        private void Show(InformationalMessagesFields message) => GetComponent<LocalizedText>().Show(message);
+        private void Show(InformationalMessagesFields message) => GetComponent<TextMeshProUGUI>().text = LanguageManager.GetText(message);
 
         private void OnDestroy()
         {
