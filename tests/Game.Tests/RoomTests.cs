@@ -141,6 +141,10 @@ namespace Game.Tests
             Assert.Equal(Storage.GetViewMaterial(2).color, window.materials.Last().color);
             game.Undo();
             Assert.Equal(Storage.GetViewMaterial(0).color, window.materials.Last().color);
+            game.Click("windowView2");
+            game.Restart();
+            game.Wait(0.5f);
+            Assert.Equal(Storage.GetViewMaterial(2).color, PlacingObjects.instance.SpawnedFurniture.Single().GetComponent<Renderer>().materials.Last().color);
         }
 
         [Fact]
@@ -149,6 +153,7 @@ namespace Game.Tests
             using var game = Play();
             var cam = Scene.GameCamera;
             var centre = new Vector3(5.5f, 5.5f, -5.5f);
+            Assert.Equal(centre, cam.transform.position);
             EngineHost.HoldKey(KeyCode.W);
             game.Step(30);
             EngineHost.ReleaseKey(KeyCode.W);

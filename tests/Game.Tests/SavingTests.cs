@@ -59,6 +59,9 @@ namespace Game.Tests
             game.ClickAt(Vector3.zero);
             EngineHost.PressKey(KeyCode.Escape);
             game.Step();
+            game.Take("furniture", "chair", new Vector3(1.5f, 0, -1));
+            game.ClickAt(new Vector3(1.5f, 0.5f, -1));
+            game.Click("deleteButton");
             var room1 = Pieces();
             Assert.Equal(FloorColor3, FloorColor);
             Assert.Equal(2, PlacingObjects.instance.SpawnedFurniture.Count);
@@ -69,6 +72,7 @@ namespace Game.Tests
             game.Click("nextLanguageButton");
             game.Click("openRoomSelectionButton");
             SwitchRoom(game, 2);
+            game.Undo();
             Assert.Empty(PlacingObjects.instance.SpawnedFurniture);
             Assert.Equal(Color.white, WallColor(2));
             Assert.Equal(0, WindowViewCommand.CurrentView);

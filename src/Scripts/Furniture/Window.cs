@@ -17,6 +17,7 @@ namespace Furniture
             Material[] materials = rend.materials;
             materials[^1] = Storage.GetViewMaterial(id);
             rend.materials = materials;
+            if (TryGetComponent(out FurniturePiece piece) && piece.materials != null) piece.materials[^1] = rend.materials[^1];
         }
     }
 }

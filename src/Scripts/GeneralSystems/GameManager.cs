@@ -1,4 +1,5 @@
 using System;
+using Saving;
 using UnityEngine;
 
 namespace GeneralSystems
@@ -11,12 +12,24 @@ namespace GeneralSystems
         private void Awake()
         {
             CurrentState = GameState.MainMenu;
+            SaveManager.OnGameLoaded += OpenMainMenu;
+        }
+
+        private void OpenMainMenu()
+        {
+            SaveManager.OnGameLoaded -= OpenMainMenu;
+            UpdateGameState(GameState.MainMenu);
         }
 
         public static void UpdateGameState(GameState state)
         {
             CurrentState = state;
             OnGameStateChanged?.Invoke(state);
+        }
+
+        private void OnDestroy()
+        {
+            SaveManager.OnGameLoaded -= OpenMainMenu;
         }
     }
 }

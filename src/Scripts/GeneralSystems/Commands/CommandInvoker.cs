@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using BluePrint;
 using Placing;
+using Saving;
 using UnityEngine;
 
 namespace GeneralSystems.Commands
@@ -7,6 +9,15 @@ namespace GeneralSystems.Commands
     public class CommandInvoker : MonoBehaviour
     {
         private static readonly Stack<ICommand> _commands = new Stack<ICommand>();
+
+        private void Awake()
+        {
+            SaveManager.OnSaveSlotChanged += Clear;
+            BlueprintUI.OnDeleteAllPressed += Clear;
+            BlueprintUI.OnDeleteFurniturePressed += Clear;
+        }
+
+        private static void Clear() => _commands.Clear();
 
         public static void ExecuteCommand(ICommand command, bool execute = false)
         {
@@ -23,7 +34,10 @@ namespace GeneralSystems.Commands
 
         private void OnDestroy()
         {
-            _commands.Clear();
+            SaveManager.OnSaveSlotChanged -= Clear;
+            BlueprintUI.OnDeleteAllPressed -= Clear;
+            BlueprintUI.OnDeleteFurniturePressed -= Clear;
+            Clear();
         }
     }
 }
