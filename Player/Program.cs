@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using LeTai.Asset.TranslucentImage;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,11 +65,32 @@ namespace Player
                 var t = obj.transform;
                 var text = obj.GetComponent<TextMeshProUGUI>();
                 var input = obj.GetComponent<TMP_InputField>();
+                var image = obj.GetComponent<Image>();
+                var toggle = obj.GetComponent<Toggle>();
+                var group = obj.GetComponent<CanvasGroup>();
                 var extra = text != null ? $" text \"{text.text}\" colour {text.color}"
                     : input != null ? $" input \"{input.text}\""
                     : "";
+                if (image != null) extra += $" colour {image.color}" + (image.sprite ? $" sprite {SpriteName(image.sprite)}" : "")
+                    + (image is TranslucentImage blur ? $" blending {blur.spriteBlending:F2}" : "");
+                if (toggle != null) extra += toggle.isOn ? " on" : " off";
+                if (group != null) extra += $" alpha {group.alpha:F2}";
+                if (Hidden(obj)) extra += " hidden";
                 Console.WriteLine($"{obj.name} pos {t.position} scale {t.localScale} rot {t.eulerAngles}{extra}");
             }
+        }
+
+        private static string SpriteName(Sprite sprite) => sprite.name != "" ? sprite.name : $"{sprite.texture.width}x{sprite.texture.height}";
+
+        // Not drawn: its renderer or graphic is off, or a canvas above it is.
+        private static bool Hidden(GameObject obj)
+        {
+            var renderer = obj.GetComponent<Renderer>();
+            var graphic = obj.GetComponent<Graphic>();
+            if (renderer != null && !renderer.enabled || graphic != null && !graphic.enabled) return true;
+            for (var t = obj.transform; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() is Canvas canvas && !canvas.enabled) return true;
+            return false;
         }
     }
 }

@@ -7,6 +7,7 @@ using Placing;
 using RoomCreation;
 using Scaling;
 using UI;
+using UI.ThemeSwitch;
 using UI.UIMenus;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,12 +56,14 @@ namespace Player
             var shopButtons = Panel("shopButtons", leftMenu);
             var groups = Panel("itemsGroups");
             groups.localScale = Vector3.zero;
+            var darkTab = new Color(0.3f, 0.3f, 0.35f, 1f);
             var tabs = new List<Button>();
             var views = new List<GameObject>();
             foreach (var name in new[] { "furniture", "decorations", "wallItems", "pets", "walls", "floors", "windowViews", "workshop" })
             {
                 var tab = Button(name + "TabButton", shopButtons);
                 tab.transform.localPosition = new Vector3(-280, -80 * (tabs.Count / 3), 0);
+                Set(Set(tab.gameObject.AddComponent<ImageThemeColorSwitch>(), "defaultColor", Color.white), "darkThemeColor", darkTab);
                 tabs.Add(tab);
                 var scroll = Panel(name + "Scroll", groups);
                 var view = Panel(name + "View", scroll).gameObject;
@@ -85,7 +88,7 @@ namespace Player
             var selection = Add<ItemsSelection>("itemsSelection");
             Set(Set(Set(selection, "buttons", tabs), "views", views), "groupsParent", groups.gameObject);
             Set(Set(selection, "normalButtonColor", Color.white), "activeButtonColor", new Color(0.6f, 0.8f, 1f, 1f));
-            Set(Set(selection, "darkNormalButtonColor", new Color(0.3f, 0.3f, 0.35f, 1f)), "darkActiveButtonColor", new Color(0.2f, 0.4f, 0.6f, 1f));
+            Set(Set(selection, "darkNormalButtonColor", darkTab), "darkActiveButtonColor", new Color(0.2f, 0.4f, 0.6f, 1f));
 
             var prefabs = Obj("furniturePrefabsUi", Ui);
             prefabs.SetActive(false);

@@ -12,6 +12,7 @@ namespace Player
 {
     public static partial class Scene
     {
+        public static Canvas MenuCanvas;
         public static RectTransform MenuPanel;
         public static RectTransform SettingsPanel;
         public static RectTransform RoomSelectionPanel;
@@ -25,7 +26,8 @@ namespace Player
         {
             Add<GameManager>("gameManager");
 
-            MenuPanel = Image("menuPanel").rectTransform;
+            MenuCanvas = Add<Canvas>("menuCanvas");
+            MenuPanel = Image("menuPanel", MenuCanvas.transform).rectTransform;
             Themed(MenuPanel.GetComponent<Image>());
             var blur = Add<TranslucentImage>("menuBlur", MenuPanel);
             var blurSwitch = Set(blur.gameObject.AddComponent<BlurPanelThemeSwitch>(), "translucentImage", blur);
@@ -41,13 +43,16 @@ namespace Player
             Text("creditsText", CreditsPanel, "Credits");
 
             var news = new[] { NewsPanel("videoGuidePanel"), NewsPanel("newUpdatePanel"), NewsPanel("demoPanel") };
-            var dlcPanel = Panel("dlcPanel");
+            var dlcPanel = Panel("dlcPanel", MenuCanvas.transform);
             dlcPanel.anchoredPosition = new Vector2(0, -75);
             Button("storePageButton", dlcPanel).gameObject.AddComponent<SteamOverlayButton>();
 
             var menu = Obj("mainMenu").AddComponent<MainMenuUI>();
             Set(menu, "openMenuButton", Button("openMenuButton", Ui));
-            foreach (var name in new[] { "playButton", "openSettingsButton", "exitButton", "openRoomSelectionButton", "openWorkshopButton", "openCreditsButton" })
+            var play = Button("playButton", MenuPanel);
+            play.onClick.AddListener(() => GameCanvas.enabled = true);
+            Set(menu, "playButton", play);
+            foreach (var name in new[] { "openSettingsButton", "exitButton", "openRoomSelectionButton", "openWorkshopButton", "openCreditsButton" })
                 Set(menu, name, Button(name, MenuPanel));
             Set(menu, "closeSettingsButton", Button("closeSettingsButton", SettingsPanel));
             Set(menu, "closeRoomSelectionButton", Button("closeRoomSelectionButton", RoomSelectionPanel));
@@ -96,7 +101,7 @@ namespace Player
             }
             Set(tipsManager, "allTips", tips);
 
-            var promo = Image("promoWindow", Ui).gameObject;
+            var promo = Image("promoWindow", MenuCanvas.transform).gameObject;
             var promoUi = promo.AddComponent<ArcaneBlastPromoUI>();
             Set(promoUi, "promoWindow", promo);
             var close = Button("promoCloseButton", promo.transform);

@@ -43,8 +43,9 @@ namespace Player
             var taker = Add<ScreenshotTaker>("screenshotTaker");
             Set(taker, "screenshotCanvas", GameCanvas);
             Set(taker, "takeScreenshot", Button("takeScreenshotButton", panel));
-            Set(taker, "label", Text("screenshotSavedLabel", panel, "Screenshot saved"));
-            Set(taker, "labelFadeColor", new Color(1, 1, 1, 0));
+            var label = Text("screenshotSavedLabel", panel, "Screenshot saved");
+            label.color = new Color(1, 1, 1, 0);
+            Set(Set(taker, "label", label), "labelFadeColor", label.color);
 
             var pinPanel = Panel("twitterPinPanel", panel);
             var tweetPanel = Panel("twitterTweetPanel", panel);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine services: Time, Input, Application, Screen, QualitySettings, PlayerPrefs (a JSON file), Debug (console), Resources, JsonUtility, LayerMask.
+// Stand-in for Unity's engine services: Time, Input, Application, Screen (kept in a file between runs), QualitySettings, PlayerPrefs (a JSON file), Debug (console), Resources, JsonUtility, LayerMask.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,18 +56,25 @@ namespace UnityEngine
     public static class Screen
     {
         private static readonly (int w, int h)[] Monitor = { (1280, 720), (1366, 768), (1600, 900), (1920, 1080), (2560, 1440) };
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        private static (int w, int h, bool full)? _mode;
+        private static string ModeFile => Path.Combine(Application.persistentDataPath, "Screen.txt");
+
+        // As Unity's player does, the last resolution and full-screen mode are kept between runs (read once per scene).
+        private static (int w, int h, bool full) Mode => _mode ??= File.Exists(ModeFile) && File.ReadAllText(ModeFile).Split(' ') is [var w, var h, var full]
+            ? (int.Parse(w), int.Parse(h), full == "True") : (1920, 1080, true);
+        public static int width => Mode.w;
+        public static int height => Mode.h;
+        public static bool fullScreen { get => Mode.full; set => SetResolution(width, height, value); }
         public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static Resolution[] resolutions => Array.ConvertAll(Monitor, m => new Resolution { width = m.w, height = m.h });
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
+            _mode = (width, height, fullscreen);
+            File.WriteAllText(ModeFile, $"{width} {height} {fullscreen}");
         }
+
+        internal static void Unload() => _mode = null;
     }
 
     public static class QualitySettings

@@ -84,7 +84,7 @@ namespace UnityEngine
             _later.Clear();
             QueuedFile = null;
             Time._time = 0;
-            Screen.SetResolution(1920, 1080, true);
+            Screen.Unload();
             QualitySettings.vSyncCount = 1;
             PlayerPrefs.Unload();
             _context = new LoopContext();

@@ -45,6 +45,8 @@ namespace Game.Tests
             game.Wait(0.5f);
             Assert.Equal(0, Scale(game, "creditsPanel"));
             Assert.Equal(0.75f, Scale(game, "demoPanel"), 3);
+            game.Click("playButton");
+            Assert.True(Player.Scene.GameCanvas.enabled);
 
             game.Click("exitButton");
             Assert.True(EngineHost.QuitRequested);
@@ -64,6 +66,8 @@ namespace Game.Tests
             Assert.Equal(2560, Screen.width);
             for (var i = 0; i < 5; i++) game.Click("previousResolutionButton");
             Assert.Equal("1280x720", resolution.text);
+            game.Restart();
+            Assert.Equal("1280x720", game.Find("resolutionText").GetComponent<TextMeshProUGUI>().text);
         }
 
         [Fact]
