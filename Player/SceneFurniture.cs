@@ -62,7 +62,7 @@ namespace Player
             foreach (var name in new[] { "furniture", "decorations", "wallItems", "pets", "walls", "floors", "windowViews", "workshop" })
             {
                 var tab = Button(name + "TabButton", shopButtons);
-                tab.transform.localPosition = new Vector3(-280, -80 * (tabs.Count / 3), 0);
+                tab.transform.localPosition = new Vector3(-280 + 80 * (tabs.Count % 3), -80 * (tabs.Count / 3), 0);
                 Set(Set(tab.gameObject.AddComponent<ImageThemeColorSwitch>(), "defaultColor", Color.white), "darkThemeColor", darkTab);
                 tabs.Add(tab);
                 var scroll = Panel(name + "Scroll", groups);

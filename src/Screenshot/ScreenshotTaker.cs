@@ -19,7 +19,7 @@ namespace Screenshot
         [SerializeField] private TextMeshProUGUI label;
         [SerializeField] private Color labelFadeColor;
         
-        private static string GetScreenshotName => "/MDS_" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + ".png";
+        private static string GetScreenshotName => "/MDS_" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff") + ".png";
         private readonly string _screenShotPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 
         private const float TWEEN_TIME = 1.5f;

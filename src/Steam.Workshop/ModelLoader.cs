@@ -142,7 +142,7 @@ namespace Steam.Workshop
 
             startIndex += substring.Length;
 
-            string substringPart = inputString.Substring(startIndex, 3);
+            string substringPart = new string(inputString.Substring(startIndex).TakeWhile(char.IsDigit).Take(3).ToArray());
             return int.TryParse(substringPart, out parsedValue);
         }
     }

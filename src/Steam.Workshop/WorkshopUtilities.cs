@@ -15,6 +15,7 @@ namespace Steam.Workshop
             files.AddRange(directoryInfo.GetFiles("*.png"));
             files.AddRange(directoryInfo.GetFiles("*.jpg"));
             files.AddRange(directoryInfo.GetFiles("*.jpeg"));
+            if (files.Count == 0) return new Texture2D(1, 1);
             
             string fileName = files[0].Name;
             byte[] b = File.ReadAllBytes(path + "/" + fileName);

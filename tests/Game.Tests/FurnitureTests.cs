@@ -71,6 +71,13 @@ namespace Game.Tests
             game.Take("furniture", "bookcase", new Vector3(0.2f, 0.76f, 0));
             var lamp = game.Take("decorations", "lamp", new Vector3(0.2f, 2.76f, 0));
             Assert.True(IsRed(lamp));
+            EngineHost.PressKey(KeyCode.Escape);
+            game.Step(3);
+
+            var clock = game.Take("wallItems", "clock");
+            Point(new Vector3(0, 2.35f, 1.88f));
+            game.Step(5);
+            Assert.True(IsRed(clock));
         }
 
         [Fact]

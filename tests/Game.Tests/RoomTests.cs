@@ -35,6 +35,10 @@ namespace Game.Tests
             EngineHost.PressKey(KeyCode.C);
             game.Wait(2);
             Assert.Equal(4, Scene.GameCamera.orthographicSize, 1);
+            EngineHost.HoldKey(KeyCode.D);
+            game.Wait(1);
+            EngineHost.ReleaseKey(KeyCode.D);
+            Assert.Equal(13.5f, Scene.GameCamera.transform.position.x, 1);
             Assert.False(outside);
             Assert.True(inside);
         }

@@ -5,6 +5,7 @@ using GeneralSystems.Commands;
 using Localization;
 using Placing;
 using Player;
+using Saving;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -122,6 +123,19 @@ namespace Game.Tests
             SwitchRoom(game, 1);
             Assert.Equal(drawn, Scene.Room.roomMaxPoint - Scene.Room.roomMinPoint);
             Assert.Single(PlacingObjects.instance.SpawnedFurniture);
+        }
+
+        [Fact]
+        public void QuittingBeforeTheSavedRoomHasLoadedKeepsIt()
+        {
+            using var game = WorldInput.Play();
+            game.Take("furniture", "chair", Vector3.zero);
+            Application.Quit();
+            Scene.Teardown();
+            SteamWorkshop.OnAllItemsDownloaded += Application.Quit;
+            Scene.Build();
+            var path = Path.Combine(Application.persistentDataPath, "room1.json");
+            Assert.Single(JsonUtility.FromJson<SaveData>(File.ReadAllText(path)).furniture);
         }
 
         [Fact]

@@ -28,13 +28,22 @@ namespace Game.Tests
             game.Click("takeScreenshotButton");
             game.Step();
             var file = Assert.Single(Directory.GetFiles(Path.Combine(game.Folder, "home", "Desktop")));
-            Assert.Matches(@"MDS_\d{4}-\d\d-\d\d \d\d-\d\d-\d\d\.png$", file);
+            Assert.Matches(@"MDS_\d{4}-\d\d-\d\d \d\d-\d\d-\d\d-\d{3}\.png$", file);
             var png = new Texture2D(2, 2);
             png.LoadImage(File.ReadAllBytes(file));
             Assert.Equal((Screen.width, Screen.height), (png.width, png.height));
             Assert.True(Scene.GameCanvas.enabled);
             game.Wait(1f);
             Assert.True(game.Find("screenshotSavedLabel").GetComponent<TextMeshProUGUI>().color.a > 0.5f);
+
+            var camera = Scene.GameCamera.transform.position;
+            game.Click("twitterOpenButton");
+            EngineHost.HoldKey(KeyCode.W);
+            game.Step(20);
+            EngineHost.ReleaseKey(KeyCode.W);
+            Assert.Equal(camera, Scene.GameCamera.transform.position);
+            game.Click("twitterClosePinButton");
+            game.Wait(0.5f);
 
             EngineHost.PressKey(KeyCode.Escape);
             game.Step(2);
@@ -78,6 +87,12 @@ namespace Game.Tests
                 game.Wait(0.5f);
                 Assert.True(Active(game, "twitterTweetPanel"));
                 EngineHost.Type("twitterTweetInput", "My new room");
+                var account = File.ReadAllText(Path.Combine(game.Folder, "twitter.json"));
+                File.Delete(Path.Combine(game.Folder, "twitter.json"));
+                game.Click("twitterPostTweetButton");
+                game.Wait(0.5f);
+                Assert.Equal("My new room", game.Find("twitterTweetInput").GetComponent<TMP_InputField>().text);
+                File.WriteAllText(Path.Combine(game.Folder, "twitter.json"), account);
                 game.Click("twitterPostTweetButton");
                 game.Wait(0.5f);
                 Assert.Equal("Tweet gepostet", Message(game));

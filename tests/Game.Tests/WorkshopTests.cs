@@ -84,16 +84,19 @@ namespace Game.Tests
             WriteItem(game, 1, "Wallpaper", ("paper.bin", tiling));
             WriteItem(game, 2, "Floor", ("parquet.bin", tiling));
             WriteItem(game, 3, "furniture,Carpet/Mouse pad", ("rug.bin", ""),
-                ("rug.obj", "v 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf 3 2 1\n"));
+                ("rug.obj", "v 0 0 0\nv 0.01 0 0\nv 0 0.01 0.01\no base\nusemtl EMISSION\nf 1 2 3\no glass\nusemtl TRANSPARENT_050\nf 3 2 1\no tint\nusemtl TRANSPARENT_5\nf 1 3 2\n"));
             WriteItem(game, 4, "furniture", ("broken.bin", ""), ("broken.obj", "v 0 0 0\n"));
+            WriteItem(game, 5, "Floor", ("bare.bin", tiling));
+            File.Delete(Path.Combine(game.Folder, "workshop", "5", "content", "icon.png"));
             Scene.Build();
             game.Wait(0.5f);
 
-            Assert.Equal("Loading workshop items... 4/4", Text(game, "loadingWorkshopText"));
+            Assert.Equal("Loading workshop items... 5/5", Text(game, "loadingWorkshopText"));
             Assert.Equal(LayerMask.GetMask("Floor"), (int)Storage.GetObjectPlaceableSurfaces("rug"));
             var materials = Storage.GetObjectDefaultPrefab("rug").GetComponent<Renderer>().sharedMaterials;
             Assert.Equal("workshopEmission", materials[0].name);
             Assert.Equal(0.5f, materials[1].color.a);
+            Assert.Equal(0.05f, materials[2].color.a);
 
             game.Click("playButton");
             game.Wait(0.5f);
@@ -102,6 +105,7 @@ namespace Game.Tests
             game.ClickAt(new Vector3(0, 2, 1.9f));
             game.Click("workshopFloorItem1");
             Assert.True(FloorPainting.PaintingFloorsActive);
+            Assert.NotNull(game.Find("workshopFloorItem2"));
             game.ClickAt(Vector3.zero);
             EngineHost.PressKey(KeyCode.Escape);
             game.Step();

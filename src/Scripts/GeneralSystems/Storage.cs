@@ -107,6 +107,9 @@ namespace GeneralSystems
             prefab.transform.SetParent(_prefabsParent.transform);
             prefab.transform.localScale = Vector3.one * BASE_OBJECT_SCALE;
             prefab.GetComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(center, size) };
+            var collider = prefab.GetComponent<BoxCollider>();
+            collider.center = center;
+            collider.size = size;
             var material = prefab.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 
             if (item.surface)

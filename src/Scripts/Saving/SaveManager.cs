@@ -84,7 +84,7 @@ namespace Saving
             var slots = RoomsSelectionManager.instance.GetSaveSlots;
             for (var i = 1; i <= slots.Count; i++)
             {
-                var data = i == CurrentSaveSlot ? GetCurrentRoom() : Read(i) ?? new SaveData();
+                var data = i == CurrentSaveSlot && GameLoaded ? GetCurrentRoom() : Read(i) ?? new SaveData();
                 var slot = slots[i - 1];
                 data.saveName = slot.GetSaveName();
                 data.date = slot.GetDate();

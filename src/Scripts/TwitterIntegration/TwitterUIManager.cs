@@ -73,6 +73,7 @@ namespace TwitterAPI
                 
                 //close out the tweet posting panel
                 CloseTweet();
+                tweet.text = "";
                 
                 OnTweetPosted?.Invoke();
             }
@@ -91,7 +92,6 @@ namespace TwitterAPI
             {
                 tweetPostingCallback.DOColor(inactiveMessageColor, CALLBACK_TWEEN_TIME);
             });
-            tweet.text = "";
         }
 
         #endregion
@@ -106,7 +106,7 @@ namespace TwitterAPI
             _mAccessTokenResponse.Token = PlayerPrefs.GetString(TOKEN);
             _mAccessTokenResponse.TokenSecret = PlayerPrefs.GetString(TOKEN_SECRET);
 
-            if (string.IsNullOrEmpty(_mAccessTokenResponse.Token) ||
+            if (string.IsNullOrEmpty(_mAccessTokenResponse.UserId) ||
                 string.IsNullOrEmpty(_mAccessTokenResponse.ScreenName) ||
                 string.IsNullOrEmpty(_mAccessTokenResponse.Token) || string.IsNullOrEmpty(_mAccessTokenResponse.TokenSecret))
             {
@@ -156,14 +156,14 @@ namespace TwitterAPI
 
         private void OpenTweetPanel()
         {
-            TweenOpenPanel(tweetPostPanel);
             TweenClosePanel(mainMenuPanel);
+            TweenOpenPanel(tweetPostPanel);
         }
         
         private void OpenMainMenuPanel()
         {
-            TweenOpenPanel(mainMenuPanel);
             TweenClosePanel(tweetPostPanel);
+            TweenOpenPanel(mainMenuPanel);
         }
         #endregion
         

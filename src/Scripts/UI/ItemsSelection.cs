@@ -91,7 +91,7 @@ namespace UI
             groupsParent.transform.DOScale(0, TWEEN_TIME).OnComplete(() =>
             {
                 _changeBlocked = false;
-                ToggleView(_currentView);
+                if (_currentView != null && _currentView.activeSelf) ToggleView(_currentView);
             });
         }
 

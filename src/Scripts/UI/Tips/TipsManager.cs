@@ -89,6 +89,7 @@ namespace UI.Tips
             HideAllTips();
             
             StopAllCoroutines();
+            _currentTip.transform.DOKill();
             _currentTip = tip;
             _currentTip.SetActive(true);
             _currentTip.transform.localScale = Vector3.zero;
@@ -99,7 +100,6 @@ namespace UI.Tips
         private IEnumerator RemoveCurrentTip()
         {
             yield return new WaitForSeconds(TIP_DURATION);
-            _currentTip.transform.localScale = Vector3.zero;
             _currentTip.transform.DOScale(Vector3.zero, TWEEN_TIME).OnComplete(() => _currentTip.SetActive(false));
         }
 

@@ -100,6 +100,7 @@ namespace CameraSystems
         {
             _minPoint = new Vector3(minPoint.x, 0f, minPoint.y);
             _maxPoint = new Vector3(maxPoint.x, 0f, maxPoint.y);
+            SetCameraBounds();
 
             Bounds bound = new Bounds();
 

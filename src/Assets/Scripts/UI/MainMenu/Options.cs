@@ -198,5 +198,10 @@ namespace UI.MainMenu
             OnHideTallObjectsPressed?.Invoke(isOn);
             hideTallObjects = isOn;
         }
+
+        private void OnDestroy()
+        {
+            SaveManager.OnGameLoaded -= SetSettingsValuesFromLoad;
+        }
     }
 }

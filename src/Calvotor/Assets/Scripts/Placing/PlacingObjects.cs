@@ -162,10 +162,11 @@ namespace Placing
                 if (hit.collider.gameObject.layer == LayerMask.NameToLayer("WallSurface"))
                 {
                     var forward = hit.collider.transform.forward;
-                    if (_previousForward == forward) return;
-
-                    _previousForward = forward;
-                    _hoveringObject.transform.forward = -hit.collider.transform.forward;
+                    if (_previousForward != forward)
+                    {
+                        _previousForward = forward;
+                        _hoveringObject.transform.forward = -hit.collider.transform.forward;
+                    }
                 }
             }
             else if(Physics.Raycast(ray, out hit, int.MaxValue, noFurnitureMask))
