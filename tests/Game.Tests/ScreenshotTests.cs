@@ -87,12 +87,13 @@ namespace Game.Tests
                 game.Wait(0.5f);
                 Assert.True(Active(game, "twitterTweetPanel"));
                 EngineHost.Type("twitterTweetInput", "My new room");
-                var account = File.ReadAllText(Path.Combine(game.Folder, "twitter.json"));
-                File.Delete(Path.Combine(game.Folder, "twitter.json"));
+                var state = Path.Combine(game.Folder, "twitter.json");
+                var account = File.ReadAllText(state);
+                File.Delete(state);
                 game.Click("twitterPostTweetButton");
                 game.Wait(0.5f);
                 Assert.Equal("My new room", game.Find("twitterTweetInput").GetComponent<TMP_InputField>().text);
-                File.WriteAllText(Path.Combine(game.Folder, "twitter.json"), account);
+                File.WriteAllText(state, account);
                 game.Click("twitterPostTweetButton");
                 game.Wait(0.5f);
                 Assert.Equal("Tweet gepostet", Message(game));
