@@ -26,9 +26,9 @@ namespace Steam.Workshop
         {
             _items.Add(data);
             
-            var calculatedHeight = Mathf.CeilToInt(_items.Count / 3f) * 140f;
+            var calculatedHeight = Mathf.CeilToInt(_items.Count / ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET;
 
-            floorView.GetComponent<RectTransform>().sizeDelta = new Vector2(450, calculatedHeight);
+            floorView.GetComponent<RectTransform>().sizeDelta = new Vector2(ItemsSelection.VIEW_WIDTH, calculatedHeight);
             
             CreateItem(data);
         }
@@ -36,10 +36,10 @@ namespace Steam.Workshop
         private void CreateItem(FloorMaterialsData data)
         {
             var item = ObjectPlacer.Instance.GetObject(menuItemFloor, Vector3.zero, Vector3.zero, floorView.transform);
-            item.GetComponent<MenuItemFloor>().Initialize(data.materialID, new Vector2(-140f + 140f * _itemsInRow, -_rowCount * 140));
+            item.GetComponent<MenuItemFloor>().Initialize(data.materialID, new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * _itemsInRow, -_rowCount * ItemsSelection.ITEM_OFFSET));
             _itemsInRow++;
 
-            if (_itemsInRow != 3) return;
+            if (_itemsInRow != ItemsSelection.ITEMS_IN_ROW) return;
             
             _itemsInRow = 0;
             _rowCount++;

@@ -25,9 +25,9 @@ namespace Steam.Workshop
         {
             _items.Add(data);
             
-            var calculatedHeight = Mathf.CeilToInt(_items.Count / 3f) * 140f;
+            var calculatedHeight = Mathf.CeilToInt(_items.Count / ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET;
 
-            wallView.GetComponent<RectTransform>().sizeDelta = new Vector2(450, calculatedHeight);
+            wallView.GetComponent<RectTransform>().sizeDelta = new Vector2(ItemsSelection.VIEW_WIDTH, calculatedHeight);
             
             CreateItem(data);
         }
@@ -35,10 +35,10 @@ namespace Steam.Workshop
         private void CreateItem(WallMaterialsData data)
         {
             var item = ObjectPlacer.Instance.GetObject(menuItemWall, Vector3.zero, Vector3.zero, wallView.transform);
-            item.GetComponent<MenuItemWall>().Initialize(data.materialID, new Vector2(-140f + 140f * _itemsInRow, -_rowCount * 140));
+            item.GetComponent<MenuItemWall>().Initialize(data.materialID, new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * _itemsInRow, -_rowCount * ItemsSelection.ITEM_OFFSET));
             _itemsInRow++;
 
-            if (_itemsInRow != 3) return;
+            if (_itemsInRow != ItemsSelection.ITEMS_IN_ROW) return;
             
             _itemsInRow = 0;
             _rowCount++;

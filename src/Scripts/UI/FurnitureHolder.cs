@@ -35,7 +35,7 @@ namespace UI
 
             var item = ObjectPlacer.Instance.GetObject(menuItemFurniture, Vector3.zero, Vector3.zero, view.transform);
             item.name = data.type + "Item";
-            var position = new Vector2(-140 + 140 * (count % ItemsSelection.ITEMS_IN_ROW), -Mathf.FloorToInt(count / ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET);
+            var position = new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * (count % ItemsSelection.ITEMS_IN_ROW), -Mathf.FloorToInt(count / ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET);
             item.GetComponent<MenuItemFurniture>().Initialize(data.type, position);
 
             var requiredHeight = Mathf.CeilToInt((count + 1) / ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET;

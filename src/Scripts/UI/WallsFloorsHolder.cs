@@ -31,7 +31,7 @@ namespace UI
                 GameObject newItem = ObjectPlacer.Instance.GetObject(menuItemWall, Vector3.zero, Vector3.zero,
                     wallView.transform);
                 MenuItemWall itemScript = newItem.GetComponent<MenuItemWall>();
-                Vector2 position = new Vector2(-140 + 140 * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
+                Vector2 position = new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
                 itemScript.Initialize(i.ToString(), position);
                 itemsInRow++;
                 if (itemsInRow == ItemsSelection.ITEMS_IN_ROW)
@@ -50,7 +50,7 @@ namespace UI
                 GameObject newItem = ObjectPlacer.Instance.GetObject(menuItemFloor, Vector3.zero, Vector3.zero,
                     floorView.transform);
                 MenuItemFloor itemScript = newItem.GetComponent<MenuItemFloor>();
-                Vector2 position = new Vector2(-140 + 140 * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
+                Vector2 position = new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
                 itemScript.Initialize(i.ToString(), position);
                 itemsInRow++;
                 if (itemsInRow == ItemsSelection.ITEMS_IN_ROW)

@@ -27,7 +27,7 @@ namespace UI
                 GameObject newItem = ObjectPlacer.Instance.GetObject(menuItemWindowView, Vector3.zero, Vector3.zero,
                     windowsViewsView.transform);
                 MenuItemWindowView itemScript = newItem.GetComponent<MenuItemWindowView>();
-                Vector2 position = new Vector2(-140 + 140 * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
+                Vector2 position = new Vector2(-ItemsSelection.ITEM_OFFSET + ItemsSelection.ITEM_OFFSET * itemsInRow, -currentRow * ItemsSelection.ITEM_OFFSET);
                 itemScript.Initialize(i, position);
                 itemsInRow++;
                 if (itemsInRow == ItemsSelection.ITEMS_IN_ROW)

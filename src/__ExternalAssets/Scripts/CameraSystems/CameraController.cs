@@ -133,7 +133,7 @@ namespace CameraSystems
         private void CenterCamera()
         {
             transform.position =
-                _lastCamPosition = new Vector3(CAMERA_Y_POS + _xCenter, CAMERA_Y_POS, -CAMERA_XZ_OFFSET + _yCenter);
+                _lastCamPosition = new Vector3(CAMERA_XZ_OFFSET + _xCenter, CAMERA_Y_POS, -CAMERA_XZ_OFFSET + _yCenter);
             cam.transform.rotation = Quaternion.Euler(30f, -45f, 0f);
             _newZoom = maxZoom;
             

@@ -159,7 +159,7 @@ namespace Placing
                     _currentPiece.CurrentHoveringLayer = hit.collider.gameObject.layer;
                 }
 
-                if (hit.collider.gameObject.layer == LayerMask.NameToLayer("WallSurface"))
+                if (hit.collider.gameObject.layer == LayerMask.NameToLayer(WALL_SURFACE_LAYER))
                 {
                     var forward = hit.collider.transform.forward;
                     if (_previousForward != forward)
@@ -198,7 +198,7 @@ namespace Placing
 
             if (_currentObjectMask == (_currentObjectMask | wallSurface) && _currentObjectMask == (_currentObjectMask | additionalSurface) && _currentPiece != null)
             {
-                useWallRotation = _currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer("WallSurface");
+                useWallRotation = _currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer(WALL_SURFACE_LAYER);
             }
             else
             {
@@ -613,7 +613,7 @@ namespace Placing
             Vector3 objectSize = rend.bounds.size;
             RoomRotation.instance.canRotate = false;
 
-            if (_currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer("WallSurface"))
+            if (_currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer(WALL_SURFACE_LAYER))
             {
                 if (obj.GetComponentInChildren<Window>() == null)
                 {
@@ -645,7 +645,7 @@ namespace Placing
             Vector3 objectSize = _objectRenderer.bounds.size;
             RoomRotation.instance.canRotate = false;
             
-            if (_currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer("WallSurface"))
+            if (_currentPiece.CurrentHoveringLayer == LayerMask.NameToLayer(WALL_SURFACE_LAYER))
             {
                 _hoveringObject.transform.position += _hoveringObject.transform.right * TWEEN_Y_OFFSET;
             }
@@ -781,7 +781,7 @@ namespace Placing
                 if (placeableMask == (placeableMask | wallSurface))
                 {
                     // Remove if there is no wall collider
-                    if (Physics.OverlapSphere(obj.transform.position, 0.1f, wallsColliders).Length == 0)
+                    if (Physics.OverlapSphere(obj.transform.position, OVERLAP_CIRCLE_RADIUS, wallsColliders).Length == 0)
                     {
                         collides = false;
                     }
