@@ -27,9 +27,9 @@ namespace Steam.Workshop
             ShowMessage(errorCanvasGroup);
         }
 
-        public void ShowNotificationMessage(Localization.WorkshopMessagesFields errorMessage)
+        public void ShowNotificationMessage(Localization.WorkshopMessagesFields notificationMessage)
         {
-            OnNewNotificationMessageSet?.Invoke(errorMessage);
+            OnNewNotificationMessageSet?.Invoke(notificationMessage);
             notificationCanvasGroup.DOKill();
             ShowMessage(notificationCanvasGroup);
         }

@@ -18,9 +18,9 @@ namespace Steam.Workshop
             if (files.Count == 0) return new Texture2D(1, 1);
             
             string fileName = files[0].Name;
-            byte[] b = File.ReadAllBytes(path + "/" + fileName);
+            byte[] bytes = File.ReadAllBytes(path + "/" + fileName);
             Texture2D texture = new Texture2D(1, 1);
-            texture.LoadImage(b);
+            texture.LoadImage(bytes);
             return texture;
         }
     }

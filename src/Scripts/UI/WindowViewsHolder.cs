@@ -8,7 +8,7 @@ namespace UI
         [SerializeField] private GameObject windowsViewsView;
         [SerializeField] private GameObject menuItemWindowView;
         
-        private const int LAST_DOOR_ID = 4;
+        private const int LAST_WINDOW_VIEW_ID = 4;
 
         private void Start()
         {
@@ -17,12 +17,12 @@ namespace UI
 
         private void InitializeView()
         {
-            float requiredHeight = Mathf.CeilToInt((LAST_DOOR_ID + 1)/ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET;
+            float requiredHeight = Mathf.CeilToInt((LAST_WINDOW_VIEW_ID + 1)/ItemsSelection.ITEMS_IN_ROW) * ItemsSelection.ITEM_OFFSET;
             windowsViewsView.GetComponent<RectTransform>().sizeDelta = new Vector2(ItemsSelection.VIEW_WIDTH, requiredHeight);
             
             int currentRow = 0;
             int itemsInRow = 0;
-            for (int i = 0; i <= LAST_DOOR_ID; i++)
+            for (int i = 0; i <= LAST_WINDOW_VIEW_ID; i++)
             {
                 GameObject newItem = ObjectPlacer.Instance.GetObject(menuItemWindowView, Vector3.zero, Vector3.zero,
                     windowsViewsView.transform);

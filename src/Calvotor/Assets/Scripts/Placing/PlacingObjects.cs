@@ -693,8 +693,8 @@ namespace Placing
             var parentRotation = parent.eulerAngles;
 
             var offset = startPos - parent.position;
-            var isWallObject = parent.GetComponent<FurniturePiece>().type;
-            var layerMask = Storage.GetObjectPlaceableSurfaces(isWallObject);
+            var parentType = parent.GetComponent<FurniturePiece>().type;
+            var layerMask = Storage.GetObjectPlaceableSurfaces(parentType);
             var isWallSurface = layerMask == (layerMask | wallSurface) && layerMask != (layerMask | additionalSurface);
             
             if (!isWallSurface)
