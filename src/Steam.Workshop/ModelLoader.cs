@@ -111,8 +111,7 @@ namespace Steam.Workshop
 
             loadedRenderer.materials = materials;
 
-            uint renderingLayerMask = uint.MaxValue & 7u;
-            loadedRenderer.renderingLayerMask = renderingLayerMask;
+            loadedRenderer.renderingLayerMask = uint.MaxValue & 7u;
             
             MeshCollider parentMesh = originalParent.AddComponent<MeshCollider>();
             parentMesh.cookingOptions = MeshColliderCookingOptions.None;

@@ -23,7 +23,7 @@ namespace Steam.Workshop
         public void ShowErrorMessage(Localization.WorkshopMessagesFields errorMessage)
         {
             OnNewErrorMessageSet?.Invoke(errorMessage);
-            errorCanvasGroup.DOKill();;
+            errorCanvasGroup.DOKill();
             ShowMessage(errorCanvasGroup);
         }
 

@@ -109,7 +109,7 @@ namespace ColorSelection
             var cam = Camera.main;
             var ray = cam.ScreenPointToRay(Input.mousePosition);
         
-            if (Physics.Raycast(ray, out RaycastHit hitObject, int.MaxValue, furniture)) return;
+            if (Physics.Raycast(ray, out _, int.MaxValue, furniture)) return;
             if (Physics.Raycast(ray, out RaycastHit hit, int.MaxValue, walls))
             {
                 _selectAllWalls = Input.GetKey(KeyCode.LeftShift);
@@ -166,7 +166,7 @@ namespace ColorSelection
             {
                 foreach (BaseWall wall in _allWalls)
                 {
-                    wallsColors.Add(wall, wall.GetComponent<BaseWall>().GetWallMaterialColors());
+                    wallsColors.Add(wall, wall.GetWallMaterialColors());
                 }
             }
             else

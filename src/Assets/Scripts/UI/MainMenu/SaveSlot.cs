@@ -50,7 +50,7 @@ namespace UI.MainMenu
         private void GetAspectRatio(int width, int height)
         {
             var divisor = GetGreatestCommonDivisor(width,height);
-            _aspectRatio =  new Vector2((float)(width/divisor), (float)(height/divisor));
+            _aspectRatio = new Vector2(width / divisor, height / divisor);
         }
 
         private int GetGreatestCommonDivisor(int a, int b)

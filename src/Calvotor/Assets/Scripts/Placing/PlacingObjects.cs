@@ -225,9 +225,8 @@ namespace Placing
             }
             else
             {
-                var snapDelta = SNAP_ROTATION_AMOUNT;
                 yRotation = (Mathf.Round((eulerRotation.y + delta - defaultParent.transform.eulerAngles.y) /
-                                         snapDelta) * snapDelta) +
+                                         SNAP_ROTATION_AMOUNT) * SNAP_ROTATION_AMOUNT) +
                             defaultParent.transform.eulerAngles.y;
             }
 
